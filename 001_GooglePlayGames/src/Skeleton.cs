@@ -1,0 +1,33 @@
+using UnityEngine;
+
+/*
+  Skeleton.cs script which is a spacialized type of AIEnemy.
+  The programm takes different attribute values of prefabs and is responsible for their movement and acts in case the player deals damage.
+*/
+public class Skeleton : AIEnemy {
+
+  /*
+    Awake() is called to initialize the attribute fiels and create references to prefabs and objects.
+    The waypoints of a character are randomly defined, and its position is set to a predefined start.
+  */
+  void Awake() {
+    anim = GetComponent<Animator>();
+    deadParticleSpawner = GameObject.Find("DeadParticlePool").GetComponent<DeadParticleSpawner>();
+    hitParticleSpawner = GameObject.Find("HitParticlePool").GetComponent<HitParticleSpawner>();
+
+    // The flash tint is applied to this child's renderer, so the prefab needs a child with this
+    // name.
+    graphicObject = transform.FindChild("Skeleton");
+
+    GetComponent<Rigidbody>().freezeRotation = true;
+    GetComponent<Rigidbody>().useGravity = false;
+    // This picks route 1 to 5; the chosen array must hold a waypoint at index 0.
+    int direction = Random.Range(1, 6);
+    if (direction == 1) activeRouteWaypoints = route1Waypoints;
+    else if (direction == 2) activeRouteWaypoints = route2Waypoints;
+    else if (direction == 3) activeRouteWaypoints = route3Waypoints;
+    else if (direction == 4) activeRouteWaypoints = route4Waypoints;
+    else if (direction == 5) activeRouteWaypoints = route5Waypoints;
+    transform.position = activeRouteWaypoints[0].position;
+  }
+}
