@@ -272,14 +272,14 @@ namespace VacuumShaders.MeshMaterializer
                         buildInfo.Add(CONVERTION_INFO.Target_Device_Has_No_Support_Of_RenderTextures);
                         buildInfoFull.Add("Target device does not support RenderTextures. Blur will be disabled");
 
-                        mmLightmap.useBlur = false;
+                        mmAmbientOcclusion.useBlur = false;
                     }
                     else if (Shader.Find("Hidden/VacuumShaders/Mesh Materializer/Blur") == null)
                     {
                         buildInfo.Add(CONVERTION_INFO.Missing_Blur_Shader);
                         buildInfoFull.Add("Shader " + "'Hidden/VacuumShaders/Mesh Materializer/Blur'" + " is missing. Blur will be disabled");
 
-                        mmLightmap.useBlur = false;
+                        mmAmbientOcclusion.useBlur = false;
                     }
                 }
             }

@@ -30,7 +30,7 @@ namespace VacuumShaders.MeshMaterializer
             if (mmOptimize.isEnabled && !mmOptimize.saveTangent) saveTangents = false;
 
             bool saveColor = true;
-            if (mmOptimize.isEnabled && !mmOptimize.saveUV) saveColor = false;
+            if (mmOptimize.isEnabled && !mmOptimize.saveColor) saveColor = false;
 
             ///////////////////////////////////////////////////////////////
 
@@ -51,7 +51,7 @@ namespace VacuumShaders.MeshMaterializer
                     callback = null;
 
                     int chunksCount = mmTerrainToMesh.chunkCountHorizontal * mmTerrainToMesh.chunkCountVertical;
-                    savedCallback("Generating Indirect Lighting [chunk " + _meshIndex + " of " + chunksCount + "] ", (float)_meshIndex / (float)chunksCount);
+                    if (savedCallback != null) savedCallback("Generating Indirect Lighting [chunk " + _meshIndex + " of " + chunksCount + "] ", (float)_meshIndex / (float)chunksCount);
 
                     indirectColors = GenerateIndirectLighting(_orgMesh.vertices, _orgMesh.normals, terrain.transform, mmIndirectLighting);
 
@@ -409,7 +409,7 @@ namespace VacuumShaders.MeshMaterializer
             int[] verticesToRemove = null;
             int[] trianglesToRemove = null;
 
-            if (mmSurfaceInfo.surfaceType == MMData_SurfaceInfo.SURFACE_TYPE.Smooth)
+            if (mmSurfaceInfo.surfaceType == MMData_SurfaceInfo.SURFACE_TYPE.Original)
             {
                 verticesToRemove = new int[2 * mmTerrainToMesh.vertexCountHorizontal + 2 * mmTerrainToMesh.vertexCountVertical + 4];
                 int count = 0;
@@ -526,7 +526,7 @@ namespace VacuumShaders.MeshMaterializer
                 triangleIndexes.RemoveAt(triangleI * 3);
             }
 
-            if (mmSurfaceInfo.surfaceType == MMData_SurfaceInfo.SURFACE_TYPE.Smooth)
+            if (mmSurfaceInfo.surfaceType == MMData_SurfaceInfo.SURFACE_TYPE.Original)
             {
                 int correction = mmTerrainToMesh.vertexCountHorizontal + 3;
                 int indexV = -1;

@@ -149,7 +149,7 @@ namespace VacuumShaders.MeshMaterializer
 						if (aoDirtTextureCanBeBaked && mmAmbientOcclusion.dirtTextureMaskWithAlpha)
 							aoVal = 1 - (1 -aoVal) * dirtTex.a;
 						
-						if (mmAmbientOcclusion.saveChannel == MMData_AmbientOcclusion.SAVE_CHANNEL.Color)
+						if (mmAmbientOcclusion.saveChannel == MMData_AmbientOcclusion.SAVE_CHANNEL.RGB)
 						{
 							if (aoDirtTextureCanBeBaked)
 								colorsAO[i] = Color.Lerp(mmAmbientOcclusion.shadowColor * dirtTex * (1-aoVal), Color.white, aoVal);
@@ -582,9 +582,9 @@ namespace VacuumShaders.MeshMaterializer
 			Color[] colors = GenerateMeshAmbientOcclusion(_mesh, terrainOriginalTransform, mmAmbientOcclusion);
 			
 			if (terrainAmbientOcclussionTexture != null)
-				terrainAmbientOcclussionTexture.Resize(mmTerrainToMesh.vertexCountVertical, mmTerrainToMesh.vertexCountHorizontal, TextureFormat.ARGB32, false);
+				terrainAmbientOcclussionTexture.Resize(mmTerrainToMesh.vertexCountHorizontal, mmTerrainToMesh.vertexCountVertical, TextureFormat.ARGB32, false);
 			else
-				terrainAmbientOcclussionTexture = new Texture2D(mmTerrainToMesh.vertexCountVertical, mmTerrainToMesh.vertexCountHorizontal, TextureFormat.ARGB32, false);
+				terrainAmbientOcclussionTexture = new Texture2D(mmTerrainToMesh.vertexCountHorizontal, mmTerrainToMesh.vertexCountVertical, TextureFormat.ARGB32, false);
 			
 			terrainAmbientOcclussionTexture.wrapMode = TextureWrapMode.Clamp;
 			
@@ -635,7 +635,7 @@ namespace VacuumShaders.MeshMaterializer
 			List<Color[]> totalColors = new List<Color[]>();
 			for (int i = 0; i < _meshes.Length; i++)
 			{
-				temp(string.Concat("Generating Ambient Occlusion [chunk ", i, " of ", _meshes.Length, "] "), (float)i / (float)_meshes.Length);
+				if (temp != null) temp(string.Concat("Generating Ambient Occlusion [chunk ", i, " of ", _meshes.Length, "] "), (float)i / (float)_meshes.Length);
 				totalColors.Add(GenerateMeshAmbientOcclusion(_meshes[i], terrainOriginalTransform, mmAmbientOcclusion));
 			}
 			

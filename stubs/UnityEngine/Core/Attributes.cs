@@ -1,0 +1,17 @@
+// Stand-in for the UnityEngine attributes the sources carry (inspector hints; only RequireComponent acts).
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+	}
+}
