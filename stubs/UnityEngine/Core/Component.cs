@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Component : Object
+	public partial class Component : Object
 	{
 		internal GameObject m_GameObject;
 
@@ -50,7 +50,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Behaviour : Component
+	public partial class Behaviour : Component
 	{
 		bool m_Enabled = true;
 
@@ -70,7 +70,7 @@ namespace UnityEngine
 		public bool isActiveAndEnabled { get { return m_Enabled && !m_Destroyed && gameObject.activeInHierarchy; } }
 	}
 
-	public class MonoBehaviour : Behaviour
+	public partial class MonoBehaviour : Behaviour
 	{
 		internal bool m_Awoken, m_Started;
 

@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public sealed class GameObject : Object
+	public sealed partial class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
 		Transform m_Transform;

@@ -8,7 +8,7 @@ namespace UnityEngine
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-	public class Object
+	public partial class Object
 	{
 		static int s_NextId;
 		readonly int m_InstanceId = ++s_NextId;

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public static class Application
+	public static partial class Application
 	{
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
@@ -52,7 +52,7 @@ namespace UnityEngine
 		public static int height { get; set; } = 720;
 	}
 
-	public static class Input
+	public static partial class Input
 	{
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static bool s_PendingDown, s_Down;

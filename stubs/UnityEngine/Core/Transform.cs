@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public partial class Transform : Component, IEnumerable
 	{
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform m_Parent;
@@ -138,7 +138,7 @@ namespace UnityEngine
 		public Transform FindChild(string path) { return Find(path); }
 	}
 
-	public class RectTransform : Transform
+	public partial class RectTransform : Transform
 	{
 		internal RectTransform() { }
 	}
