@@ -41,4 +41,9 @@ namespace UnityEngine
 
 		internal virtual void DestroyNow() { m_Destroyed = true; }
 	}
+
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)System.Activator.CreateInstance(typeof(T), true); }
+	}
 }
