@@ -1,0 +1,70 @@
+// Stand-in for UnityEngine.Camera: view settings, Camera.main, ScreenPointToRay and rendering as OnPostRender.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+	[Flags]
+	public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+
+	public sealed class Camera : Behaviour
+	{
+		public float fieldOfView { get; set; } = 60f;
+		public float nearClipPlane { get; set; } = 0.3f;
+		public float farClipPlane { get; set; } = 1000f;
+		public int cullingMask { get; set; } = -1;
+		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+		public RenderTexture targetTexture { get; set; }
+		public DepthTextureMode depthTextureMode { get; set; }
+
+		// The first enabled camera tagged "MainCamera" on an active object.
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera c in Engine.Live<Camera>())
+					if (c.enabled && c.CompareTag("MainCamera")) return c;
+				return null;
+			}
+		}
+
+		public static Camera[] allCameras
+		{
+			get { return Engine.Live<Camera>().FindAll(c => c.enabled).ToArray(); }
+		}
+
+		// A ray from the near plane through the screen pixel, by the vertical field of view and Screen's aspect.
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			float w = targetTexture != null ? targetTexture.width : Screen.width;
+			float h = targetTexture != null ? targetTexture.height : Screen.height;
+			float tan = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			var local = new Vector3((2f * position.x / w - 1f) * tan * w / h, (2f * position.y / h - 1f) * tan, 1f);
+			Quaternion rot = transform.rotation;
+			return new Ray(transform.position + rot * (local * nearClipPlane), rot * local);
+		}
+
+		// Clears the target to the background colour and sends OnPostRender with RenderTexture.active = target.
+		public void Render()
+		{
+			RenderTexture previous = RenderTexture.active;
+			RenderTexture.active = targetTexture;
+			if (targetTexture != null && clearFlags == CameraClearFlags.SolidColor)
+				for (int i = 0; i < targetTexture.pixels.Length; i++) targetTexture.pixels[i] = backgroundColor;
+			gameObject.SendMessage("OnPostRender", null, SendMessageOptions.DontRequireReceiver);
+			RenderTexture.active = previous;
+		}
+
+		public void RenderWithShader(Shader shader, string replacementTag) { Render(); }
+
+		public bool RenderToCubemap(Cubemap cubemap) { return false; }
+
+		internal override void EngineUpdate()
+		{
+			if (enabled) Render();
+		}
+	}
+}
