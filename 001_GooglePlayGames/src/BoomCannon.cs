@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets.ImageEffects;
 
 /// <summary>
 /// Target subclass that adds nothing to TargetBase.

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a plane made by PlaneCreateController.
+/// </summary>
+public class PlaneController : MonoBehaviour {
+
+}
