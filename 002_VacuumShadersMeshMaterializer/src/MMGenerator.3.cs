@@ -445,7 +445,7 @@ namespace VacuumShaders.MeshMaterializer
             {
                 for (int i = secondTextures.Length - 1; i >= 0; i--)
                 {
-                    if (string.IsNullOrEmpty(mmMeshMainTexture.texture_2_Name) == false && (mmMeshMainTexture.texture_2_useMipmap || mmMeshMainTexture.texture_2_useBlur))
+                    if (mmMeshMainTexture != null && string.IsNullOrEmpty(mmMeshMainTexture.texture_2_Name) == false && (mmMeshMainTexture.texture_2_useMipmap || mmMeshMainTexture.texture_2_useBlur))
                     {
                         UnityEngine.Object.DestroyImmediate(secondTextures[i], true);
                     }
