@@ -276,7 +276,7 @@ namespace VacuumShaders.MeshMaterializer
 
 
             //Displace
-            if (mmMeshDisplace.isEnabled && perSubMeshData != null)
+            if (mmMeshDisplace.isEnabled)
             {
                 Vector3[] vertices = mesh.vertices;
                 normals = mesh.normals;
@@ -484,7 +484,7 @@ namespace VacuumShaders.MeshMaterializer
                 float ao = Mathf.Pow(colors[i].r, mmAmbientOcclusion.power);
 
                 Color dirtColor = Color.white;
-                if (aoDirtTextureCanBeBaked && uv.Length == colors.Length)
+                if (aoDirtTextureCanBeBaked)
                     dirtColor = mmAmbientOcclusion.dirtTexture.GetPixelBilinear(uv[i].x * mmAmbientOcclusion.dirtTextureUVScale, uv[i].y * mmAmbientOcclusion.dirtTextureUVScale);
 
                 if (aoDirtTextureCanBeBaked && mmAmbientOcclusion.dirtTextureMaskWithAlpha)
@@ -562,19 +562,16 @@ namespace VacuumShaders.MeshMaterializer
 
             Vector3[] positions = new Vector3[vertices.Length];
             Vector3[] directions = new Vector3[vertices.Length];
-            float minX = float.MaxValue, minY = float.MaxValue, minZ = float.MaxValue;
-            float maxX = float.MinValue, maxY = float.MinValue, maxZ = float.MinValue;
+            Bounds bounds = new Bounds(vertices.Length > 0 ? localToWorld.MultiplyPoint3x4(vertices[0]) : Vector3.zero, Vector3.zero);
             for (int i = 0; i < vertices.Length; i++)
             {
                 positions[i] = localToWorld.MultiplyPoint3x4(vertices[i]);
                 directions[i] = normalMatrix.MultiplyVector(normals[i]).normalized;
                 if (directions[i].sqrMagnitude < 0.5f) directions[i] = Vector3.up;
 
-                minX = Mathf.Min(minX, positions[i].x); minY = Mathf.Min(minY, positions[i].y); minZ = Mathf.Min(minZ, positions[i].z);
-                maxX = Mathf.Max(maxX, positions[i].x); maxY = Mathf.Max(maxY, positions[i].y); maxZ = Mathf.Max(maxZ, positions[i].z);
+                bounds.Encapsulate(positions[i]);
             }
-            float size = vertices.Length == 0 ? 1 : new Vector3(maxX - minX, maxY - minY, maxZ - minZ).magnitude;
-            float epsilon = 0.0001f * Mathf.Max(1, size);
+            float epsilon = 0.0001f * Mathf.Max(1, bounds.size.magnitude);
 
             //The mesh occludes itself through a collider at the transform's pose
             int layerMask = _data.layerMask;
@@ -731,10 +728,10 @@ namespace VacuumShaders.MeshMaterializer
         static float[] SmoothByDistance(float[] _values, Vector3[] _positions, float _radius)
         {
             float cell = Mathf.Max(_radius, 0.00001f);
-            Dictionary<long, List<int>> grid = new Dictionary<long, List<int>>();
+            Dictionary<(long, long, long), List<int>> grid = new Dictionary<(long, long, long), List<int>>();
             for (int i = 0; i < _positions.Length; i++)
             {
-                long key = GetCellKey(_positions[i], cell, 0, 0, 0);
+                (long, long, long) key = GetCellKey(_positions[i], cell, 0, 0, 0);
                 List<int> list;
                 if (grid.TryGetValue(key, out list) == false) { list = new List<int>(); grid.Add(key, list); }
                 list.Add(i);
@@ -769,13 +766,10 @@ namespace VacuumShaders.MeshMaterializer
             return smooth;
         }
 
-        static long GetCellKey(Vector3 _position, float _cell, int _x, int _y, int _z)
+        //The cell's coordinates are the key, so no two cells share a list
+        static (long, long, long) GetCellKey(Vector3 _position, float _cell, int _x, int _y, int _z)
         {
-            long x = (long)Math.Floor(_position.x / _cell) + _x;
-            long y = (long)Math.Floor(_position.y / _cell) + _y;
-            long z = (long)Math.Floor(_position.z / _cell) + _z;
-
-            return (x * 73856093L) ^ (y * 19349663L) ^ (z * 83492791L);
+            return ((long)Math.Floor(_position.x / _cell) + _x, (long)Math.Floor(_position.y / _cell) + _y, (long)Math.Floor(_position.z / _cell) + _z);
         }
 
         #endregion

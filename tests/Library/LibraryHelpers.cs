@@ -43,13 +43,14 @@ namespace Tests.Library
 			return mesh;
 		}
 
-		// A floor (z from gap to 3, vertices 0-1 near the wall, 2-3 far) and a wall at z = 0 facing it (vertices 4-7).
+		// A floor (z from gap to 3, vertices 0-1 near the wall, 2-3 far) and a wall at z = 0 facing it (vertices 4-7); uv all 0.
 		public static Mesh Corner(float gap)
 		{
 			Mesh mesh = new Mesh { name = "Corner" };
 			mesh.vertices = new Vector3[] { new Vector3(0, 0, gap), new Vector3(2, 0, gap), new Vector3(0, 0, 3), new Vector3(2, 0, 3),
 				new Vector3(0, 0, 0), new Vector3(2, 0, 0), new Vector3(0, 2, 0), new Vector3(2, 2, 0) };
 			mesh.triangles = new int[] { 0, 2, 1, 2, 3, 1, 4, 5, 6, 5, 7, 6 };
+			mesh.uv = new Vector2[8];
 			mesh.RecalculateNormals();
 			return mesh;
 		}

@@ -154,24 +154,29 @@ namespace Tests.Library
 			Near(Color.white, c[6], 1e-4f);
 		}
 
+		// Power 2, intensity 0.5, shadow colour red; the dirt texture (0.2, 1, 1, 0.6) masks with its alpha.
 		[Theory]
-		[InlineData(0, 2f, 0f, 1f)]
-		[InlineData(0, 1f, 1f, 1f)]
-		[InlineData(1, 1f, 0f, 1f)]
-		[InlineData(0, 1f, 0f, 0f)]
-		[InlineData(0, 1f, 0f, 0.5f)]
-		public void AmbientOcclusion_PowerShadowColourChannelIntensity(int channel, float power, float shadowRed, float intensity)
+		[InlineData(MMData_AmbientOcclusion.SAVE_CHANNEL.RGB, false)]
+		[InlineData(MMData_AmbientOcclusion.SAVE_CHANNEL.Alpha, false)]
+		[InlineData(MMData_AmbientOcclusion.SAVE_CHANNEL.RGB, true)]
+		[InlineData(MMData_AmbientOcclusion.SAVE_CHANNEL.Alpha, true)]
+		public void AmbientOcclusion_PowerIntensityShadowColourDirt(MMData_AmbientOcclusion.SAVE_CHANNEL channel, bool dirt)
 		{
 			float raw = BakeCorner(0.25f, Ao(30))[0].r;
 			MMData_AmbientOcclusion data = Ao(30);
-			data.saveChannel = (MMData_AmbientOcclusion.SAVE_CHANNEL)channel;
-			data.power = power;
-			data.shadowColor = new Color(shadowRed, 0, 0, 1);
-			data.intensity = intensity;
+			data.saveChannel = channel;
+			data.power = 2;
+			data.intensity = 0.5f;
+			data.shadowColor = Color.red;
+			data.useDirtTexture = data.dirtTextureMaskWithAlpha = dirt;
+			data.dirtTexture = Tex(1, 1, new Color(0.2f, 1, 1, 0.6f));
 
-			float ao = Mathf.Pow(1 - (1 - raw) * intensity, power);
-			Color expected = channel == 1 ? new Color(1, 1, 1, ao) : new Color(shadowRed * (1 - ao) * (1 - ao) + ao, ao, ao, 1);
-			Near(expected, BakeCorner(0.25f, data)[0], 1e-3f);
+			float ao = Mathf.Pow(1 - (1 - raw) * 0.5f, 2);
+			if (dirt) ao = 1 - (1 - ao) * 0.6f;
+			float shadowRed = dirt ? 0.2f : 1;
+			Color rgb = new Color(shadowRed * (1 - ao) * (1 - ao) + ao, ao, ao, 1);
+			float alpha = dirt ? new Color(shadowRed * (1 - ao) + ao, ao, ao).grayscale : ao;
+			Near(channel == MMData_AmbientOcclusion.SAVE_CHANNEL.RGB ? rgb : new Color(1, 1, 1, alpha), BakeCorner(0.25f, data)[0], 1e-3f);
 		}
 
 		[Fact]
@@ -191,6 +196,15 @@ namespace Tests.Library
 			float mean = raw.Average(c => c.r);
 			Assert.True(mean < 0.95f, "mean " + mean);
 			Assert.All(BakeCorner(0, data), c => Near(mean, c.r, 1e-4f));
+
+			// Away from the origin each vertex still counts once (cells whose hashes could collide).
+			Renderer far = Obj(Corner(0), Mat(Color.white));
+			far.transform.position = new Vector3(-395, -0.5f, -0.5f);
+			far.transform.rotation = Quaternion.Euler(45, 0, 0);
+			data.useSmooth = false;
+			float farMean = Bake(far, data).colors.Average(c => c.r);
+			data.useSmooth = true;
+			Assert.All(Bake(far, data).colors, c => Near(farMean, c.r, 1e-4f));
 		}
 
 		[Fact]
