@@ -324,7 +324,7 @@ public class GameController : MonoBehaviour
 		GameObject activeLevel = tr.FindChild(level).gameObject;
 		player.position = activeLevel.transform.FindChild("Start").position;
 		player.localRotation = activeLevel.transform.FindChild("Start").rotation;
-		targets = activeLevel.transform.FindChild("Targets").GetComponentsInChildren<TargetBase>();
+		targets = activeLevel.transform.FindChild("Targets").GetComponentsInChildren<TargetBase>(true);
 		// The level stays inactive until the camera move finishes, so its targets register only
 		// after this point.
 		yield return StartCoroutine(LevelCamStartAnim());
@@ -961,7 +961,7 @@ public class GameController : MonoBehaviour
 			yield return null;
 			t = t + Time.deltaTime;
 		}
-		levelCompleteWrapper.localScale = new Vector3(1f,1f,1f);
+		levelFailedWrapper.localScale = new Vector3(1f,1f,1f);
 	}
 
 	/// <summary>
@@ -1629,6 +1629,7 @@ public class GameController : MonoBehaviour
 				}
 			});
 		}
+		ZPlayerPrefs.SetInt("Hens", hittedHens);
 		if (ach)
 		{
 			ZPlayerPrefs.Save();

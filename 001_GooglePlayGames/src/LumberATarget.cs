@@ -90,6 +90,7 @@ public class LumberATarget : TargetBase {
 		if(target.IsVisible()){
 			freezed = true;
 			rb.isKinematic = true;
+			StartCoroutine(UnFreeze());
 		}
 	}
 

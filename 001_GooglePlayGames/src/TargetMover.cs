@@ -152,7 +152,7 @@ public class TargetMover : TargetBase {
 		if(hasTrigger && !blocked && !target.IsDisabled())
 		{
 			blocked = true;
-			StartCoroutine(MoveIt(false));
+			StartCoroutine(MoveItStartTrigger());
 		}
 	}
 	

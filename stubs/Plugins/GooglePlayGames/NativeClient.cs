@@ -13,6 +13,7 @@ namespace GooglePlayGames.Native
 		public void Authenticate(Action<bool> callback)
 		{
 			Logger.d("NativeClient: no sign-in service, not signed in.");
+			Console.WriteLine("[play games] sign-in refused: no sign-in service");
 			if (callback != null) callback(false);
 		}
 	}

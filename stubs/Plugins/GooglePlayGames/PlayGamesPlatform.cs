@@ -43,11 +43,13 @@ namespace GooglePlayGames
 		// Nobody is signed in, so reports are refused.
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
+			Console.WriteLine("[play games] achievement " + achievementID + " refused: the player is not signed in");
 			if (callback != null) callback(false);
 		}
 
 		public void ReportScore(long score, string board, Action<bool> callback)
 		{
+			Console.WriteLine("[play games] score " + score + " refused: the player is not signed in");
 			if (callback != null) callback(false);
 		}
 
