@@ -22,10 +22,7 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float time { get; set; }
-		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 
 		// True while the clip (or a one-shot) has not run its length since it was started.
 		public bool isPlaying { get { return m_Playing || m_OneShotLeft > 0f; } }

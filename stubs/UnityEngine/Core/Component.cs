@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (with coroutines).
-using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,16 +13,9 @@ namespace UnityEngine
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
 
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
 
 		// Per-frame work of engine components (animation, particles, cameras) after the scripts' Update.
 		internal virtual void EngineUpdate() { }
@@ -83,9 +74,6 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -193,7 +193,6 @@ namespace UnityEngine
 		internal static void Frame(float dt)
 		{
 			Time.frameCount++;
-			Time.unscaledDeltaTime = dt;
 			Time.realtimeSinceStartup += dt;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;

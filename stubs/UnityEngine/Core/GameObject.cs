@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.GameObject: components, activation, tags, layers, Find and SendMessage.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -28,14 +27,11 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy
 		{
 			get { return m_ActiveSelf && !m_Destroyed && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); }
 		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public void SetActive(bool value)
 		{
@@ -84,13 +80,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			T[] all = GetComponentsInChildren<T>(includeInactive);
-			return all.Length > 0 ? all[0] : default(T);
-		}
-
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
@@ -125,8 +114,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;

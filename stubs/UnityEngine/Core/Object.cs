@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { HideInHierarchy = 1, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
@@ -17,8 +17,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
 		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID() { return m_InstanceId; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
 

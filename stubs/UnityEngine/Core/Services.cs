@@ -33,8 +33,6 @@ namespace UnityEngine
 		public static void Log(object message) { Console.Error.WriteLine(message); }
 		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 	}
 

@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal Transform() { }
 
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-		public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -81,10 +80,10 @@ namespace UnityEngine
 			get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 
@@ -98,10 +97,7 @@ namespace UnityEngine
 		{
 			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
 		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
 
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
 			Quaternion q = Quaternion.Euler(eulers);
@@ -116,10 +112,6 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
-
-		public void LookAt(Transform target) { LookAt(target.position); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
 
 		public Transform Find(string path)
 		{

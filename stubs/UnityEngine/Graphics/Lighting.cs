@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's lightmap, quality and render settings: LightmapSettings, LightmapData, QualitySettings, RenderSettings.
 namespace UnityEngine
 {
-	public enum ColorSpace { Uninitialized = -1, Gamma = 0, Linear = 1 }
+	public enum ColorSpace { Gamma = 0, Linear = 1 }
 
 	public sealed class LightmapData
 	{

@@ -20,13 +20,7 @@ namespace UnityEngine
 				"_Metallic", 0f, "_MetallicGlossMap", null, "_BumpScale", 1f, "_BumpMap", null, "_Parallax", 0.02f,
 				"_ParallaxMap", null, "_OcclusionStrength", 1f, "_OcclusionMap", null, "_EmissionColor", Color.black,
 				"_EmissionMap", null, "_DetailMask", null, "_DetailAlbedoMap", null, "_DetailNormalMap", null),
-			new Shader("Legacy Shaders/Diffuse", "_Color", Color.white, "_MainTex", null),
-			new Shader("Legacy Shaders/Bumped Diffuse", "_Color", Color.white, "_MainTex", null, "_BumpMap", null),
-			new Shader("Legacy Shaders/Diffuse Detail", "_Color", Color.white, "_MainTex", null, "_Detail", null),
-			new Shader("Legacy Shaders/Decal", "_Color", Color.white, "_MainTex", null, "_DecalTex", null),
-			new Shader("Legacy Shaders/Transparent/Diffuse", "_Color", Color.white, "_MainTex", null),
-			new Shader("Unlit/Texture", "_MainTex", null),
-			new Shader("Unlit/Color", "_Color", Color.white));
+			new Shader("Legacy Shaders/Decal", "_Color", Color.white, "_MainTex", null, "_DecalTex", null));
 
 		static Dictionary<string, Shader> Register(params Shader[] shaders)
 		{
@@ -46,8 +40,6 @@ namespace UnityEngine
 	{
 		Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 		Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-		Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
-		Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
 		Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
 
@@ -62,8 +54,6 @@ namespace UnityEngine
 			name = source.name;
 			m_Colors = new Dictionary<string, Color>(source.m_Colors);
 			m_Textures = new Dictionary<string, Texture>(source.m_Textures);
-			m_Scales = new Dictionary<string, Vector2>(source.m_Scales);
-			m_Offsets = new Dictionary<string, Vector2>(source.m_Offsets);
 			m_Floats = new Dictionary<string, float>(source.m_Floats);
 			m_Vectors = new Dictionary<string, Vector4>(source.m_Vectors);
 		}
@@ -96,21 +86,10 @@ namespace UnityEngine
 
 		public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
 
-		public Vector2 GetTextureScale(string name)
-		{
-			Vector2 v;
-			return m_Scales.TryGetValue(name, out v) ? v : new Vector2(1, 1);
-		}
+		// Nothing sets a texture's scale or offset, so they are the defaults.
+		public Vector2 GetTextureScale(string name) { return new Vector2(1, 1); }
 
-		public void SetTextureScale(string name, Vector2 value) { m_Scales[name] = value; }
-
-		public Vector2 GetTextureOffset(string name)
-		{
-			Vector2 v;
-			return m_Offsets.TryGetValue(name, out v) ? v : new Vector2(0, 0);
-		}
-
-		public void SetTextureOffset(string name, Vector2 value) { m_Offsets[name] = value; }
+		public Vector2 GetTextureOffset(string name) { return new Vector2(0, 0); }
 
 		public void SetFloat(string name, float value) { m_Floats[name] = value; }
 

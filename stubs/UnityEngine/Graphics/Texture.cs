@@ -15,7 +15,7 @@ namespace UnityEngine
 		public UnityException(string message) : base(message) { }
 	}
 
-	public enum CubemapFace { Unknown = -1, PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
+	public enum CubemapFace { PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
 
 	public class Texture : Object
 	{
@@ -26,8 +26,6 @@ namespace UnityEngine
 		public int height { get { return m_Height; } }
 		public TextureWrapMode wrapMode { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public virtual int mipmapCount { get { return 1; } }
-		public bool isReadable { get { return m_Readable; } }
 
 		// Level 0 pixels, rows from the bottom (what Graphics.Blit reads).
 		internal virtual Color[] BasePixels() { return new Color[m_Width * m_Height]; }
@@ -122,7 +120,7 @@ namespace UnityEngine
 		int LevelHeight(int mip) { return Math.Max(1, m_Height >> mip); }
 
 		public TextureFormat format { get { return m_Format; } }
-		public override int mipmapCount { get { return m_Levels.Length; } }
+		public int mipmapCount { get { return m_Levels.Length; } }
 
 		internal override Color[] BasePixels() { return m_Levels[0]; }
 
@@ -255,8 +253,7 @@ namespace UnityEngine
 
 		int LevelSize(int mip) { return Math.Max(1, m_Width >> mip); }
 
-		public TextureFormat format { get { return m_Format; } }
-		public override int mipmapCount { get { return m_Faces[0].Length; } }
+		public int mipmapCount { get { return m_Faces[0].Length; } }
 
 		public Color GetPixel(CubemapFace face, int x, int y)
 		{

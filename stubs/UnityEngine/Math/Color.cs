@@ -14,7 +14,6 @@ namespace UnityEngine
 		public float this[int i]
 		{
 			get { switch (i) { case 0: return r; case 1: return g; case 2: return b; case 3: return a; default: throw new IndexOutOfRangeException("Invalid Color index(" + i + ")!"); } }
-			set { switch (i) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new IndexOutOfRangeException("Invalid Color index(" + i + ")!"); } }
 		}
 
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
@@ -24,14 +23,9 @@ namespace UnityEngine
 		public static Color blue { get { return new Color(0, 0, 1, 1); } }
 		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 		public static Color gray { get { return new Color(.5f, .5f, .5f, 1); } }
-		public static Color grey { get { return new Color(.5f, .5f, .5f, 1); } }
-		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
-		public static Color cyan { get { return new Color(0, 1, 1, 1); } }
-		public static Color magenta { get { return new Color(1, 0, 1, 1); } }
 
 		public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
 		public Color linear { get { return new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a); } }
-		public Color gamma { get { return new Color(Mathf.LinearToGammaSpace(r), Mathf.LinearToGammaSpace(g), Mathf.LinearToGammaSpace(b), a); } }
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -40,16 +34,9 @@ namespace UnityEngine
 		}
 
 		public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-		public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
 		public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
 		public static Color operator *(Color a, float f) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
-		public static Color operator *(float f, Color a) { return a * f; }
 		public static Color operator /(Color a, float f) { return new Color(a.r / f, a.g / f, a.b / f, a.a / f); }
-		public static bool operator ==(Color a, Color b) { return (Vector4)a == (Vector4)b; }
-		public static bool operator !=(Color a, Color b) { return !(a == b); }
-
-		public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
-		public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
 
 		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}

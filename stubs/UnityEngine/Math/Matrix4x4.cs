@@ -53,11 +53,6 @@ namespace UnityEngine
 		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1; return m; } }
 
-		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-		public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
-
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
 			Matrix4x4 r = new Matrix4x4();
@@ -67,21 +62,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-		{
-			return new Vector4(
-				m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-				m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-		}
-
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			Vector4 r = this * new Vector4(p.x, p.y, p.z, 1);
-			float w = 1f / r.w;
-			return new Vector3(r.x * w, r.y * w, r.z * w);
-		}
 		public Vector3 MultiplyPoint3x4(Vector3 p)
 		{
 			return new Vector3(

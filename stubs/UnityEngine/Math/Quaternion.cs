@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-		public Quaternion normalized { get { return Normalize(this); } }
-		public void Normalize() { this = Normalize(this); }
 		public static Quaternion Normalize(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));
@@ -41,9 +39,6 @@ namespace UnityEngine
 				(xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
 				(xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
@@ -78,7 +73,6 @@ namespace UnityEngine
 				const double r = 180.0 / Math.PI;
 				return new Vector3(Wrap(ax * r), Wrap(ay * r), Wrap(az * r));
 			}
-			set { this = Euler(value); }
 		}
 
 		static float Wrap(double a)

@@ -11,8 +11,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 
-		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-
 		public Rigidbody attachedRigidbody
 		{
 			get
@@ -100,8 +98,6 @@ namespace UnityEngine
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
 
-		public override Bounds bounds { get { return WorldBounds(transform.localToWorldMatrix, center - size * 0.5f, center + size * 0.5f); } }
-
 		internal override bool Intersect(Ray ray, out RaycastHit hit)
 		{
 			hit = new RaycastHit();
@@ -129,8 +125,6 @@ namespace UnityEngine
 		{
 			get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); }
 		}
-
-		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * WorldRadius)); } }
 
 		internal override bool Intersect(Ray ray, out RaycastHit hit)
 		{
@@ -164,19 +158,6 @@ namespace UnityEngine
 			Vector3 c = transform.TransformPoint(center), dir = transform.TransformDirection(axis);
 			a = c - dir * half;
 			b = c + dir * half;
-		}
-
-		public override Bounds bounds
-		{
-			get
-			{
-				Vector3 a, b;
-				float r;
-				Shape(out a, out b, out r);
-				var box = new Bounds(a, Vector3.one * (2f * r));
-				box.Encapsulate(new Bounds(b, Vector3.one * (2f * r)));
-				return box;
-			}
 		}
 
 		internal override bool Intersect(Ray ray, out RaycastHit hit)
@@ -247,7 +228,7 @@ namespace UnityEngine
 			}
 		}
 
-		public override Bounds bounds { get { return WorldBounds(transform.localToWorldMatrix, m_Min, m_Max); } }
+		public Bounds bounds { get { return WorldBounds(transform.localToWorldMatrix, m_Min, m_Max); } }
 
 		// Front faces only (clockwise seen from the ray, Unity's winding); the test runs in the mesh's space.
 		internal override bool Intersect(Ray ray, out RaycastHit hit)

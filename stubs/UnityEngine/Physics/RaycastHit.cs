@@ -10,7 +10,6 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider == null ? null : m_Collider.transform; } }
-		public Rigidbody rigidbody { get { return m_Collider == null ? null : m_Collider.attachedRigidbody; } }
 	}
 
 	public struct ContactPoint
@@ -25,13 +24,8 @@ namespace UnityEngine
 	{
 		internal Collider m_Collider;
 		internal ContactPoint[] m_Contacts;
-		internal Vector3 m_RelativeVelocity;
 
 		public Collider collider { get { return m_Collider; } }
-		public GameObject gameObject { get { return m_Collider.gameObject; } }
-		public Transform transform { get { return m_Collider.transform; } }
-		public Rigidbody rigidbody { get { return m_Collider.attachedRigidbody; } }
 		public ContactPoint[] contacts { get { return m_Contacts; } }
-		public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
 	}
 }

@@ -44,7 +44,6 @@ namespace UnityEngine
 
 		public void Sleep() { m_Sleeping = true; m_Velocity = m_AngularVelocity = Vector3.zero; }
 		public void WakeUp() { m_Sleeping = false; }
-		public bool IsSleeping() { return m_Sleeping; }
 
 		// Colliders on this body's object or its children; the first enabled one (non-trigger when asked) speaks for it.
 		Collider OwnCollider(bool solid)
@@ -77,27 +76,24 @@ namespace UnityEngine
 				RaycastHit hit;
 				if (own == null || !Physics.Cast(new Ray(pos, move), length, ~0, false, transform, out hit)) { pos += move; break; }
 				pos = hit.point;
-				Vector3 before = m_Velocity;
 				float into = Vector3.Dot(m_Velocity, hit.normal);
 				if (into < 0f) m_Velocity -= hit.normal * into;
 				move = move * (1f - hit.distance / length);
 				move -= hit.normal * Vector3.Dot(move, hit.normal);
 				if (!touching.Contains(hit.collider)) touching.Add(hit.collider);
-				if (!m_Touching.Contains(hit.collider)) Collide(own, hit, before);
+				if (!m_Touching.Contains(hit.collider)) Collide(own, hit);
 			}
 			if (moving) transform.position = pos;
 			m_Touching = touching;
 		}
 
 		// OnCollisionEnter to both objects, each told about the other's collider.
-		void Collide(Collider own, RaycastHit hit, Vector3 before)
+		void Collide(Collider own, RaycastHit hit)
 		{
 			Collider other = hit.collider;
-			Rigidbody otherBody = other.attachedRigidbody;
-			Vector3 relative = before - (otherBody == null ? Vector3.zero : otherBody.velocity);
 			var contact = new ContactPoint { m_Point = hit.point, m_Normal = hit.normal };
-			Physics.Send(own, "OnCollisionEnter", new Collision { m_Collider = other, m_Contacts = new[] { contact }, m_RelativeVelocity = relative });
-			Physics.Send(other, "OnCollisionEnter", new Collision { m_Collider = own, m_Contacts = new[] { contact }, m_RelativeVelocity = relative });
+			Physics.Send(own, "OnCollisionEnter", new Collision { m_Collider = other, m_Contacts = new[] { contact } });
+			Physics.Send(other, "OnCollisionEnter", new Collision { m_Collider = own, m_Contacts = new[] { contact } });
 		}
 
 		// OnTriggerEnter / OnTriggerExit when the body's position comes into or leaves a trigger volume.

@@ -1,13 +1,10 @@
 // Stand-in for UnityEngine's Animation, AnimationState, AnimationClip and Animator: clips advance with scaled time and stop at their end.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public sealed class AnimationClip : Object
 	{
-		public AnimationClip() { }
-
 		// Stand-in for an imported clip: a name and a length in seconds.
 		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
 
@@ -25,10 +22,9 @@ namespace UnityEngine
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 	}
 
-	public sealed class Animation : Behaviour, IEnumerable
+	public sealed class Animation : Behaviour
 	{
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 
@@ -46,8 +42,6 @@ namespace UnityEngine
 		{
 			get { return m_States.Find(s => s.name == name); }
 		}
-
-		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
 
 		public bool isPlaying { get { return m_States.Exists(s => s.playing); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.playing; }
@@ -70,10 +64,8 @@ namespace UnityEngine
 		}
 
 		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
 		public void Stop() { foreach (AnimationState s in m_States) Stop(s); }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) Stop(s); }
 
 		static void Stop(AnimationState s) { s.playing = false; s.time = 0f; }
 

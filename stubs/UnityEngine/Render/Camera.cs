@@ -1,13 +1,12 @@
 // Stand-in for UnityEngine.Camera: view settings, Camera.main, ScreenPointToRay and rendering as OnPostRender.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
 	[Flags]
-	public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+	public enum DepthTextureMode { None = 0, Depth = 1 }
 
 	public sealed class Camera : Behaviour
 	{
@@ -29,11 +28,6 @@ namespace UnityEngine
 					if (c.enabled && c.CompareTag("MainCamera")) return c;
 				return null;
 			}
-		}
-
-		public static Camera[] allCameras
-		{
-			get { return Engine.Live<Camera>().FindAll(c => c.enabled).ToArray(); }
 		}
 
 		// A ray from the near plane through the screen pixel, by the vertical field of view and Screen's aspect.

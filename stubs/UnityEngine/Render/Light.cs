@@ -4,8 +4,6 @@ namespace UnityEngine
 	public sealed class Light : Behaviour
 	{
 		public float intensity { get; set; } = 1f;
-		public Color color { get; set; } = Color.white;
-		public float range { get; set; } = 10f;
 	}
 
 	public sealed class TextMesh : Component

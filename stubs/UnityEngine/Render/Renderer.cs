@@ -29,12 +29,6 @@ namespace UnityEngine
 			set { SetFirst(value); m_Instanced = true; }
 		}
 
-		public Material[] materials
-		{
-			get { Instance(); return sharedMaterials; }
-			set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); m_Instanced = true; }
-		}
-
 		void SetFirst(Material value)
 		{
 			if (m_Materials.Length == 0) m_Materials = new Material[1];
@@ -66,6 +60,6 @@ namespace UnityEngine
 	{
 		public Mesh sharedMesh { get; set; }
 		// One mesh per filter here: mesh and sharedMesh are the same object.
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+		public Mesh mesh { get { return sharedMesh; } }
 	}
 }

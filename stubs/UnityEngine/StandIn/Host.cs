@@ -10,9 +10,6 @@ namespace UnityEngine.StandIn
 
 		public static void RegisterScene(string name, Action builder) { SceneManager.builders[name] = builder; }
 
-		// Replaces the current scene with a registered one, as the player does at start.
-		public static void LoadScene(string name) { SceneManager.Load(name); }
-
 		// Builds objects in code; Awake and OnEnable run once all of them are built and wired.
 		public static void Build(Action builder) { Engine.BuildScene(builder); }
 
@@ -34,7 +31,7 @@ namespace UnityEngine.StandIn
 		{
 			Engine.Clear();
 			Time.time = Time.fixedTime = Time.realtimeSinceStartup = 0f;
-			Time.deltaTime = Time.unscaledDeltaTime = 0f;
+			Time.deltaTime = 0f;
 			Time.timeScale = 1f;
 			Input.Clear();
 			PlayerPrefs.Reload();
