@@ -133,25 +133,11 @@ namespace VacuumShaders.MeshMaterializer
 
                                     Color m1 = Color.white, m2 = Color.white, m3 = Color.white;
                                     if (perSubMeshData[s].mainTexture)
-                                    {
-                                        int id = mainTexturesIDs[s];
-                                        GetSampledTexture(samplingType, mainTextures[id],
-                                                          GetTextureUV(uv[t1], mainTextures_Scale[id], mainTextures_Offset[id]),
-                                                          GetTextureUV(uv[t2], mainTextures_Scale[id], mainTextures_Offset[id]),
-                                                          GetTextureUV(uv[t3], mainTextures_Scale[id], mainTextures_Offset[id]),
-                                                          out m1, out m2, out m3);
-                                    }
+                                        GetSampledTexture(samplingType, mainTextures, mainTexturesIDs, mainTextures_Scale, mainTextures_Offset, s, uv[t1], uv[t2], uv[t3], out m1, out m2, out m3);
 
                                     Color s1 = Color.white, s2 = Color.white, s3 = Color.white;
                                     if (perSubMeshData[s].secondTexture)
-                                    {
-                                        int id = secondTexturesIDs[s];
-                                        GetSampledTexture(samplingType, secondTextures[id],
-                                                          GetTextureUV(uv[t1], secondTextures_Scale[id], secondTextures_Offset[id]),
-                                                          GetTextureUV(uv[t2], secondTextures_Scale[id], secondTextures_Offset[id]),
-                                                          GetTextureUV(uv[t3], secondTextures_Scale[id], secondTextures_Offset[id]),
-                                                          out s1, out s2, out s3);
-                                    }
+                                        GetSampledTexture(samplingType, secondTextures, secondTexturesIDs, secondTextures_Scale, secondTextures_Offset, s, uv[t1], uv[t2], uv[t3], out s1, out s2, out s3);
 
                                     Color vc1 = Color.white, vc2 = Color.white, vc3 = Color.white;
                                     if (meshColors.Length == vertexCount)
@@ -398,6 +384,12 @@ namespace VacuumShaders.MeshMaterializer
             Vector2 uv = GetTextureUV(_uv, _scale[id], _offset[id]);
 
             return _textures[id].GetPixelBilinear(uv.x, uv.y);
+        }
+
+        static void GetSampledTexture(int _samplingType, Texture2D[] _textures, int[] _ids, Vector2[] _scale, Vector2[] _offset, int _subMesh, Vector2 _uv1, Vector2 _uv2, Vector2 _uv3, out Color _c1, out Color _c2, out Color _c3)
+        {
+            int id = _ids[_subMesh];
+            GetSampledTexture(_samplingType, _textures[id], GetTextureUV(_uv1, _scale[id], _offset[id]), GetTextureUV(_uv2, _scale[id], _offset[id]), GetTextureUV(_uv3, _scale[id], _offset[id]), out _c1, out _c2, out _c3);
         }
 
         //Second texture blend and alpha mode
