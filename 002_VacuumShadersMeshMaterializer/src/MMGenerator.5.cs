@@ -138,7 +138,7 @@ namespace VacuumShaders.MeshMaterializer
                 {
                     for (int i = 0; i < _orgMesh.vertexCount; i++)
                     {
-                        Color lightmapPixel = lightMapTexture.GetPixelBilinear(meshUV[i].x, meshUV[i].y);
+                        Color lightmapPixel = lightMapTexture.GetPixelBilinear(lightMapTextureOffset.x * meshUV[i].x + lightMapTextureOffset.z, lightMapTextureOffset.y * meshUV[i].y + lightMapTextureOffset.w);
                         lightmapColors[i] = DecodeLightmap(lightmapPixel);
                     }
                 }
@@ -248,7 +248,7 @@ namespace VacuumShaders.MeshMaterializer
                                 int t2 = meshTriangles[i + 1];
                                 int t3 = meshTriangles[i + 2];
 
-                                Color lightmapPixel = lightMapTexture.GetPixelBilinear((flatUV[t1].x + flatUV[t2].x + flatUV[t3].x) / 3f, (flatUV[t1].y + flatUV[t2].y + flatUV[t3].y) / 3f);
+                                Color lightmapPixel = lightMapTexture.GetPixelBilinear(lightMapTextureOffset.x * (flatUV[t1].x + flatUV[t2].x + flatUV[t3].x) / 3f + lightMapTextureOffset.z, lightMapTextureOffset.y * (flatUV[t1].y + flatUV[t2].y + flatUV[t3].y) / 3f + lightMapTextureOffset.w);
                                 faceColors[++index] = DecodeLightmap(lightmapPixel);
                             }
                         }

@@ -141,7 +141,7 @@ namespace VacuumShaders.MeshMaterializer
 
                                     Color vc1 = Color.white, vc2 = Color.white, vc3 = Color.white;
                                     if (meshColors.Length == vertexCount)
-                                        GetSampledColor(samplingType, meshColors[t1], meshColors[t2], meshColors[t3], out vc1, out vc2, out vc3);
+                                        GetSampledColor(samplingType == (int)MMData_MeshTextureAndColor.SAMPLING_TYPE.Smooth ? samplingType : (int)MMData_MeshTextureAndColor.SAMPLING_TYPE.FlatHard, meshColors[t1], meshColors[t2], meshColors[t3], out vc1, out vc2, out vc3);
 
                                     albedo[0] = GetAlbedoColor(tint * m1, s1, perSubMeshData[s].secondTexture, vc1);
                                     albedo[1] = GetAlbedoColor(tint * m2, s2, perSubMeshData[s].secondTexture, vc2);
@@ -720,10 +720,10 @@ namespace VacuumShaders.MeshMaterializer
         static float[] SmoothByDistance(float[] _values, Vector3[] _positions, float _radius)
         {
             float cell = Mathf.Max(_radius, 0.00001f);
-            Dictionary<(long, long, long), List<int>> grid = new Dictionary<(long, long, long), List<int>>();
+            Dictionary<string, List<int>> grid = new Dictionary<string, List<int>>();
             for (int i = 0; i < _positions.Length; i++)
             {
-                (long, long, long) key = GetCellKey(_positions[i], cell, 0, 0, 0);
+                string key = GetCellKey(_positions[i], cell, 0, 0, 0);
                 List<int> list;
                 if (grid.TryGetValue(key, out list) == false) { list = new List<int>(); grid.Add(key, list); }
                 list.Add(i);
@@ -759,9 +759,9 @@ namespace VacuumShaders.MeshMaterializer
         }
 
         //The cell's coordinates are the key, so no two cells share a list
-        static (long, long, long) GetCellKey(Vector3 _position, float _cell, int _x, int _y, int _z)
+        static string GetCellKey(Vector3 _position, float _cell, int _x, int _y, int _z)
         {
-            return ((long)Math.Floor(_position.x / _cell) + _x, (long)Math.Floor(_position.y / _cell) + _y, (long)Math.Floor(_position.z / _cell) + _z);
+            return string.Format("{0} {1} {2}", (long)Math.Floor(_position.x / _cell) + _x, (long)Math.Floor(_position.y / _cell) + _y, (long)Math.Floor(_position.z / _cell) + _z);
         }
 
         #endregion

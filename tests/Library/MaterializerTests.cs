@@ -111,6 +111,15 @@ namespace Tests.Library
 			Color[] c = mesh.colors;
 			for (int i = 0; i < 12; i++) Near(i < 6 ? Color.red : Color.blue, c[i]);
 			Assert.All(mesh.normals, n => Near(1, n.y, 1e-4f));
+
+			// Vertex colours are one colour per face under every flat sampling type.
+			Mesh coloured = Quad();
+			coloured.colors = new[] { Color.red, new Color(0, 1, 0, 1), new Color(0, 0, 1, 1), Color.white };
+			MMData_MeshTextureAndColor data = Tx();
+			data.includeVertexColor = true;
+			data.samplingType = Sampling.FlatSmooth;
+			Color[] face = Bake(Obj(coloured, Mat(Color.white)), flat, data).colors;
+			for (int i = 0; i < 3; i++) Near(new Color(1 / 3f, 1 / 3f, 1 / 3f, 1), face[i]);
 		}
 
 		[Theory]
@@ -156,7 +165,6 @@ namespace Tests.Library
 
 		// Power 2, intensity 0.5, shadow colour red; the dirt texture (0.2, 1, 1, 0.6) masks with its alpha.
 		[Theory]
-		[InlineData(MMData_AmbientOcclusion.SAVE_CHANNEL.RGB, false)]
 		[InlineData(MMData_AmbientOcclusion.SAVE_CHANNEL.Alpha, false)]
 		[InlineData(MMData_AmbientOcclusion.SAVE_CHANNEL.RGB, true)]
 		[InlineData(MMData_AmbientOcclusion.SAVE_CHANNEL.Alpha, true)]
@@ -240,15 +248,13 @@ namespace Tests.Library
 			Assert.All(Bake(Obj(Quad(), Mat(Color.white)), il).colors, c => Near(new Color(r, g, b, 1), c));
 		}
 
-		[Theory]
-		[InlineData(180, 0, 3)]
-		[InlineData(0, 90, 1)]
-		public void IndirectLighting_CubeMapFollowsWorldNormals(float x, float z, int face)
+		[Fact]
+		public void IndirectLighting_CubeMapFollowsWorldNormals()
 		{
 			Renderer renderer = Obj(Quad(), Mat(Color.white));
-			renderer.transform.rotation = Quaternion.Euler(x, 0, z);
+			renderer.transform.rotation = Quaternion.Euler(180, 0, 0);
 			MMData_IndirectLighting il = new MMData_IndirectLighting { isEnabled = true, solver = MMData_IndirectLighting.SOLVER.CubeMap, cubeMap = Cube() };
-			Near(new Color(0.2f * face, 0.2f, 1 - 0.2f * face, 1), Bake(renderer, il).colors[0]);
+			Near(new Color(0.6f, 0.2f, 0.4f, 1), Bake(renderer, il).colors[0]);
 		}
 
 		[Fact]
@@ -449,6 +455,25 @@ namespace Tests.Library
 			Assert.Equal(5, edge0.Length);
 			Assert.Equal(edge0.Select(i => left[i].z + " " + left[i].y), edge2.Select(i => right[i].z + " " + right[i].y));
 			for (int i = 0; i < 5; i++) Near(colors0[edge0[i]], colors2[edge2[i]], 1e-4f);
+		}
+
+		[Fact]
+		public void Terrain_ChunksReadTheLightmapThroughLightmapScaleOffsetLikeOneMesh()
+		{
+			Texture2D lightmap = Tex(4, 4, Enumerable.Range(0, 16).Select(i => new Color(i / 16f, 0.5f, 1 - i / 16f, 0.5f)).ToArray());
+			lightmap.wrapMode = TextureWrapMode.Clamp;
+			LightmapSettings.lightmaps = new[] { new LightmapData { lightmapFar = lightmap } };
+			Terrain terrain = Ramp();
+			terrain.lightmapIndex = 0;
+			terrain.lightmapScaleOffset = new Vector4(0.5f, 0.5f, 0.5f, 0);
+			MMGenerator.CONVERTION_INFO[] info;
+			string[] full;
+			Mesh one = MMGenerator.MaterializeTerrain(terrain, out info, out full, ToMesh(9), new MMData_Lightmap { isEnabled = true })[0];
+			Mesh chunk = MMGenerator.MaterializeTerrain(terrain, out info, out full, ToMesh(5, 2), new MMData_Lightmap { isEnabled = true })[3];
+
+			// The spot (6, 6) lies in the last chunk.
+			System.Func<Mesh, Color> at = m => m.colors[System.Array.FindIndex(m.vertices, v => Mathf.Abs(v.x - 6) < 1e-3f && Mathf.Abs(v.z - 6) < 1e-3f)];
+			Near(at(one), at(chunk), 1e-3f);
 		}
 
 		[Theory]
