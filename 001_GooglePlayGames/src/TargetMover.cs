@@ -57,7 +57,7 @@ public class TargetMover : TargetBase {
 
 	IEnumerator MoveIt (bool wait) {
 	
-		// Only the first run waits startTime; trigger and unfreeze restarts pass false.
+		// Only the first run waits startTime; the unfreeze restart passes false.
 		if(wait)
 			yield return new WaitForSeconds(startTime);
 

@@ -253,21 +253,18 @@ namespace GameExample
 				else if (go.name == "Ship" || go.name == "Seagull") parts.Add(go.name + " at " + Vec(go.transform.position));
 			}
 			Console.WriteLine("  world: " + string.Join(", ", parts.ToArray()));
-			for (GameObject plane = GameObject.Find("New Game Object"); plane != null && plane.GetComponent<PlaneController>() != null; plane = GameObject.Find("New Game Object"))
-			{
-				plane.name = "Atlas Plane " + (SceneBuilder.AtlasPlanes.Count + 1);
-				SceneBuilder.AtlasPlanes.Add(plane);
-			}
+			// The planes that PlaneCreateController made, by their order; their names are left as they are.
+			PlaneController[] found = UnityEngine.Object.FindObjectsOfType<PlaneController>();
 			var planes = new StringBuilder();
-			foreach (GameObject plane in SceneBuilder.AtlasPlanes)
+			for (int i = 0; i < found.Length; i++)
 			{
-				UFTSelectTextureFromAtlas atlas = plane.GetComponent<UFTSelectTextureFromAtlas>();
-				Vector2[] uv = plane.GetComponent<MeshFilter>().mesh.uv;
+				UFTSelectTextureFromAtlas atlas = found[i].GetComponent<UFTSelectTextureFromAtlas>();
+				Vector2[] uv = found[i].GetComponent<MeshFilter>().mesh.uv;
 				Vector2 lo = uv[0], hi = uv[0];
 				foreach (Vector2 p in uv) { lo = Vector2.Min(lo, p); hi = Vector2.Max(hi, p); }
-				planes.Append(", " + plane.name + " (" + atlas.atlasMetadata.entries[atlas.textureIndex].name + ", uv " + Vec(lo) + "-" + Vec(hi) + ")");
+				planes.Append(", Atlas Plane " + (i + 1) + " (" + atlas.atlasMetadata.entries[atlas.textureIndex].name + ", uv " + Vec(lo) + "-" + Vec(hi) + ")");
 			}
-			Console.WriteLine("  atlas planes: " + SceneBuilder.AtlasPlanes.Count + planes);
+			Console.WriteLine("  atlas planes: " + found.Length + planes);
 		}
 
 		// ---- helpers ----

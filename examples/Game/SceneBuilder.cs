@@ -28,7 +28,6 @@ namespace GameExample
 		public static readonly List<GameObject> Icons = new List<GameObject>();
 		public static readonly List<AIEnemy> Enemies = new List<AIEnemy>();
 		public static readonly List<GameObject> WorldProps = new List<GameObject>();
-		public static readonly List<GameObject> AtlasPlanes = new List<GameObject>();
 		public static GameController Game { get; private set; }
 		public static Image LoadingBar { get; private set; }
 		public static AudioEngine Audio { get; private set; }
@@ -823,7 +822,6 @@ namespace GameExample
 			Icons.Clear();
 			Enemies.Clear();
 			WorldProps.Clear();
-			AtlasPlanes.Clear();
 		}
 
 		static GameObject Make(string name, Transform parent, Vector3 localPosition, bool active = true)

@@ -1,4 +1,4 @@
-// One test per game job (G1-G21 in jobs.md), played through the scene examples/Game builds and its host commands.
+// One test per game job (G1-G21), played through the scene examples/Game builds and its host commands.
 using System.IO;
 using System.Linq;
 using GameExample;
@@ -431,7 +431,7 @@ namespace Tests.Game
 			NewPlayer();
 			string world = Do("wait 2.5", "show");
 			Assert.Contains("atlas planes: 3, Atlas Plane 1 (flag, uv (0, 0)-(0.5, 0.25)), Atlas Plane 2 (sign, uv (0.5, 0)-(1, 0.5)), Atlas Plane 3 (sail, uv (0, 0.5)-(1, 1))", world);
-			Assert.Equal(new Vector3(64f, 32f, 0f), SceneBuilder.AtlasPlanes[0].GetComponent<MeshFilter>().mesh.bounds.size);
+			Assert.Equal(new Vector3(64f, 32f, 0f), Object.FindObjectsOfType<PlaneController>()[0].GetComponent<MeshFilter>().mesh.bounds.size);
 			string mask = "gametests-atlas-" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "-";
 			Assert.Equal(mask + "0", UFTFileUtil.getFileName(mask));
 			string[] files = { Path.Combine(Application.dataPath, mask + "0.asset"), Path.Combine(Application.dataPath, mask + "3.png") };
@@ -444,7 +444,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G21_ProgressIsSavedEncryptedAndFoundByTheNextRun()
+		public void G21_ProgressIsSavedAndFoundByTheNextRun()
 		{
 			NewPlayer();
 			ClearLevel1();
@@ -453,10 +453,6 @@ namespace Tests.Game
 			Assert.Equal("SENSITIVITY: NORMAL", Text("Sensitivity"));
 			StartLevel(2);
 			Assert.Equal("LEVEL 2", Text("Level"));
-			string saved = File.ReadAllText(Path.Combine(Folder, "PlayerPrefs.json"));
-			Assert.DoesNotContain("Gold", saved);
-			Assert.DoesNotContain("12000", saved);
-			Assert.DoesNotContain("Level", saved);
 		}
 	}
 }

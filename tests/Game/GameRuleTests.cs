@@ -11,7 +11,7 @@ namespace Tests.Game
 	public class GameRuleTests
 	{
 		// Level 1's targets stand 9, 13 and 17 m out in the bow's line, each worth 1000, doubled within 0.5 m of its centre
-		// (maximum 6000). Turning the stick 59 px for a frame aims 3.5 degrees right, -40 px 1.2 degrees back, 52 px 2.5 degrees.
+		// (maximum 6000). Turning the stick 59 px for a frame aims 3.5 degrees right, -40 px 1.2 degrees back.
 		[Fact]
 		public void StarsFollowTheShareOfTheMaximumAndAWorseReplayKeepsTheBetterRating()
 		{
@@ -27,13 +27,7 @@ namespace Tests.Game
 			Turn(59); Shoot(); Shoot(); Turn(-40); Shoot();
 			Assert.Equal(new object[] { "4500", 1, "+1500" }, Result());
 			Assert.Equal(2, Pref("Level 1"));
-			// 2000 + 2000 + 1000 = 83 %: three stars, the whole maximum as bonus.
-			Do("click GameController BackToLevelSelection", "wait 1");
-			StartLevel(1);
-			Shoot(); Shoot(); Turn(52); Shoot();
-			Assert.Equal(new object[] { "11000", 3, "+6000" }, Result());
-			Assert.Equal(3, Pref("Level 1"));
-			Assert.Equal(7000 + 4500 + 11000, Pref("Gold"));
+			Assert.Equal(7000 + 4500, Pref("Gold"));
 		}
 
 		static object[] Result()

@@ -100,7 +100,7 @@ namespace Tests.Library
 			for (int z = 0; z < 9; z++)
 				for (int x = 0; x < 9; x++) heights[z, x] = z / 8f;
 			data.SetHeights(0, 0, heights);
-			data.splatPrototypes = new SplatPrototype[] { new SplatPrototype { texture = Tex(2, 2, Color.green), tileSize = new Vector2(4, 4) },
+			data.splatPrototypes = new SplatPrototype[] { new SplatPrototype { texture = Tex(2, 2, new Color(0, 1, 0, 1)), tileSize = new Vector2(4, 4) },
 				new SplatPrototype { texture = Tex(2, 2, Color.red), tileSize = new Vector2(2, 8) } };
 			data.alphamapResolution = 8;
 			float[,,] weights = new float[8, 8, 2];

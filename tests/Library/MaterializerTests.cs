@@ -1,4 +1,4 @@
-// The library's jobs (L1-L10 in jobs.md) through MMGenerator's public calls, then the rules they rest on.
+// The library's jobs (L1-L10) through MMGenerator's public calls, then the rules they rest on.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -29,7 +29,7 @@ namespace Tests.Library
 		public void L1_Original_BakesTintTimesTheTexelsUnderTheUVs()
 		{
 			Mesh source = Quad(1, 0.25f, 0.75f);
-			Texture2D texture = Tex(2, 2, Color.white, Color.blue, Color.green, new Color(0.6f, 0.6f, 0.6f, 1));
+			Texture2D texture = Tex(2, 2, Color.white, new Color(0, 0, 1, 1), new Color(0, 1, 0, 1), new Color(0.6f, 0.6f, 0.6f, 1));
 			Mesh mesh = Bake(Obj(source, Mat(new Color(1, 0.4f, 1, 1), texture)), Tx());
 
 			Assert.NotSame(source, mesh);
@@ -103,13 +103,13 @@ namespace Tests.Library
 		public void L2_Flat_SplitsVerticesPerFace_OneColourPerSubMesh()
 		{
 			MMData_SurfaceInfo flat = new MMData_SurfaceInfo { surfaceType = MMData_SurfaceInfo.SURFACE_TYPE.Flat, forceOneSubMaterial = false };
-			Mesh mesh = Bake(Obj(Panel(), Mat(Color.red), Mat(Color.blue)), flat, Tx());
+			Mesh mesh = Bake(Obj(Panel(), Mat(Color.red), Mat(new Color(0, 0, 1, 1))), flat, Tx());
 
 			Assert.Equal(12, mesh.vertexCount);
 			Assert.Equal(2, mesh.subMeshCount);
 			Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, mesh.GetTriangles(0));
 			Color[] c = mesh.colors;
-			for (int i = 0; i < 12; i++) Near(i < 6 ? Color.red : Color.blue, c[i]);
+			for (int i = 0; i < 12; i++) Near(i < 6 ? Color.red : new Color(0, 0, 1, 1), c[i]);
 			Assert.All(mesh.normals, n => Near(1, n.y, 1e-4f));
 
 			// Vertex colours are one colour per face under every flat sampling type.
@@ -129,7 +129,7 @@ namespace Tests.Library
 		[InlineData(Sampling.FlatSmoother)]
 		public void Flat_SamplingTypes(Sampling sampling)
 		{
-			Texture2D texture = Tex(2, 2, Color.black, Color.red, Color.green, Color.white);
+			Texture2D texture = Tex(2, 2, Color.black, Color.red, new Color(0, 1, 0, 1), Color.white);
 			MMData_MeshTextureAndColor data = Tx();
 			data.samplingType = sampling;
 			Mesh mesh = Bake(Obj(Quad(), Mat(Color.white, texture)), new MMData_SurfaceInfo { surfaceType = MMData_SurfaceInfo.SURFACE_TYPE.Flat }, data);
@@ -284,7 +284,7 @@ namespace Tests.Library
 		static MeshRenderer DisplaceObj(Mesh mesh, Texture2D texture)
 		{
 			Material material = new Material(Shader.Find("Standard"));
-			material.SetTexture("_ParallaxMap", texture);
+			material.SetTexture("_MainTex", texture);
 			return Obj(mesh, material);
 		}
 
@@ -294,7 +294,7 @@ namespace Tests.Library
 		[InlineData(MMData_MeshDisplace.SAVE_TYPE.DisplaceVertexAndSaveToColor, 1, 2f, 0.5f, 1f, 0.25f)]
 		public void L5_Displace_MovesVerticesOrSavesToColour(MMData_MeshDisplace.SAVE_TYPE saveType, int channel, float power, float y, float rgb, float a)
 		{
-			MMData_MeshDisplace data = new MMData_MeshDisplace { isEnabled = true, textureName = "_ParallaxMap", readFrom = MMData_MeshDisplace.READ_FROM.R,
+			MMData_MeshDisplace data = new MMData_MeshDisplace { isEnabled = true, textureName = "_MainTex", readFrom = MMData_MeshDisplace.READ_FROM.R,
 				strength = 2, power = power, saveType = saveType, saveChannel = (MMData_MeshDisplace.SAVE_CHANNEL)channel };
 			Mesh mesh = Bake(DisplaceObj(Quad(), Tex(1, 1, new Color(0.5f, 0.25f, 1, 1))), data);
 
@@ -308,7 +308,7 @@ namespace Tests.Library
 			Texture2D ramp = Tex(2, 1, Color.black, Color.white);
 			ramp.wrapMode = TextureWrapMode.Clamp;
 			Mesh source = Quad();
-			MMData_MeshDisplace data = new MMData_MeshDisplace { isEnabled = true, textureName = "_ParallaxMap", readFrom = MMData_MeshDisplace.READ_FROM.R };
+			MMData_MeshDisplace data = new MMData_MeshDisplace { isEnabled = true, textureName = "_MainTex", readFrom = MMData_MeshDisplace.READ_FROM.R };
 			Mesh mesh = Bake(DisplaceObj(source, ramp), data);
 
 			Near(1, mesh.vertices[1].y);
@@ -348,15 +348,15 @@ namespace Tests.Library
 		[Fact]
 		public void L6_ForceOneSubMaterial_MergesSubMeshes_SharedVertexTakesTheFirstMaterial()
 		{
-			Mesh merged = Bake(Obj(Panel(), Mat(Color.red), Mat(Color.blue)), Tx());
+			Mesh merged = Bake(Obj(Panel(), Mat(Color.red), Mat(new Color(0, 0, 1, 1))), Tx());
 			Assert.Equal(1, merged.subMeshCount);
 			Assert.Equal(12, merged.triangles.Length);
 			Color[] c = merged.colors;
 			Near(Color.red, c[1]);
 			Near(Color.red, c[4]);
-			Near(Color.blue, c[2]);
+			Near(new Color(0, 0, 1, 1), c[2]);
 
-			Mesh kept = Bake(Obj(Panel(), Mat(Color.red), Mat(Color.blue)), new MMData_SurfaceInfo { forceOneSubMaterial = false }, Tx());
+			Mesh kept = Bake(Obj(Panel(), Mat(Color.red), Mat(new Color(0, 0, 1, 1))), new MMData_SurfaceInfo { forceOneSubMaterial = false }, Tx());
 			Assert.Equal(2, kept.subMeshCount);
 		}
 
@@ -369,7 +369,7 @@ namespace Tests.Library
 			parent.transform.position = new Vector3(10, 0, 0);
 			parent.transform.rotation = Quaternion.Euler(0, 90, 0);
 			Obj(Quad(), Mat(Color.red)).transform.SetParent(parent.transform, false);
-			Renderer second = Obj(Quad(), Mat(Color.blue));
+			Renderer second = Obj(Quad(), Mat(new Color(0, 0, 1, 1)));
 			second.transform.SetParent(parent.transform, false);
 			second.transform.localPosition = new Vector3(3, 0, 0);
 
@@ -381,7 +381,7 @@ namespace Tests.Library
 			Assert.Equal(8, mesh.vertexCount);
 			Near(3, mesh.vertices[4].x, 1e-4f);
 			Color[] c = mesh.colors;
-			for (int i = 0; i < 8; i++) Near(i < 4 ? Color.red : Color.blue, c[i]);
+			for (int i = 0; i < 8; i++) Near(i < 4 ? Color.red : new Color(0, 0, 1, 1), c[i]);
 			Assert.Empty(mesh.uv);
 			Assert.Equal(new[] { Info.Ok, Info.Ok }, info);
 			Near(10, parent.transform.position.x, 1e-4f);
@@ -608,12 +608,12 @@ namespace Tests.Library
 			Assert.Contains(Info.Missing_Ambient_Occlusion_Shader, Check(Obj(Corner(0.25f), Mat(Color.white)), out mesh, render));
 			Assert.True(mesh.colors[0].r < 0.9f);
 
-			MMData_IndirectLighting il = new MMData_IndirectLighting { isEnabled = true, solver = MMData_IndirectLighting.SOLVER.CubeMap, skyColor = Color.green };
+			MMData_IndirectLighting il = new MMData_IndirectLighting { isEnabled = true, solver = MMData_IndirectLighting.SOLVER.CubeMap, skyColor = new Color(0, 1, 0, 1) };
 			MMData_Lightmap lightmap = new MMData_Lightmap { isEnabled = true };
 			info = Check(Obj(Quad(), Mat(Color.white)), out mesh, il, lightmap);
 			Assert.Contains(Info.Invalid_Cubemap, info);
 			Assert.Contains(Info.Invalid_Lightmap_Index, info);
-			Near(Color.green, mesh.colors[0]);
+			Near(new Color(0, 1, 0, 1), mesh.colors[0]);
 		}
 
 		[Fact]

@@ -32,6 +32,8 @@ namespace UnityEngine
 		public override int GetHashCode() { return m_InstanceId; }
 		public override string ToString() { return m_Name + " (" + GetType().Name + ")"; }
 
+		// Components of type T on active objects, in creation order.
+		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.Live<T>().ToArray(); }
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.ScheduleDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Application, Debug, SystemInfo, Screen and Input (state the host sets).
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -52,16 +51,14 @@ namespace UnityEngine
 
 	public static partial class Input
 	{
-		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static bool s_PendingDown, s_Down;
 
 		public static Vector3 mousePosition { get; internal set; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_Down; }
-		public static float GetAxis(string axisName) { float v; return s_Axes.TryGetValue(axisName, out v) ? v : 0f; }
+		public static float GetAxis(string axisName) { return 0f; }
 
-		internal static void SetAxis(string axisName, float value) { s_Axes[axisName] = value; }
 		internal static void Press(Vector3 position) { mousePosition = position; s_PendingDown = true; }
 		internal static void BeginFrame() { s_Down = s_PendingDown; s_PendingDown = false; }
-		internal static void Clear() { s_Axes.Clear(); s_PendingDown = s_Down = false; }
+		internal static void Clear() { s_PendingDown = s_Down = false; }
 	}
 }

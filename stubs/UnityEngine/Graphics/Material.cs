@@ -16,10 +16,7 @@ namespace UnityEngine
 
 		// Built-in shaders only; the library's own hidden shaders are not there, so Find returns null for them.
 		static readonly Dictionary<string, Shader> s_BuiltIn = Register(
-			new Shader("Standard", "_Color", Color.white, "_MainTex", null, "_Cutoff", 0.5f, "_Glossiness", 0.5f,
-				"_Metallic", 0f, "_MetallicGlossMap", null, "_BumpScale", 1f, "_BumpMap", null, "_Parallax", 0.02f,
-				"_ParallaxMap", null, "_OcclusionStrength", 1f, "_OcclusionMap", null, "_EmissionColor", Color.black,
-				"_EmissionMap", null, "_DetailMask", null, "_DetailAlbedoMap", null, "_DetailNormalMap", null),
+			new Shader("Standard", "_Color", Color.white, "_MainTex", null),
 			new Shader("Legacy Shaders/Decal", "_Color", Color.white, "_MainTex", null, "_DecalTex", null));
 
 		static Dictionary<string, Shader> Register(params Shader[] shaders)

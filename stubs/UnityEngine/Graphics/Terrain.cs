@@ -61,14 +61,6 @@ namespace UnityEngine
 			set { m_HeightmapResolution = value; heights = new float[value, value]; }
 		}
 
-		public float[,] GetHeights(int xBase, int yBase, int width, int height)
-		{
-			float[,] result = new float[height, width];
-			for (int y = 0; y < height; y++)
-				for (int x = 0; x < width; x++) result[y, x] = heights[yBase + y, xBase + x];
-			return result;
-		}
-
 		public void SetHeights(int xBase, int yBase, float[,] heights)
 		{
 			for (int y = 0; y < heights.GetLength(0); y++)

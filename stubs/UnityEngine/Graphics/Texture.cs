@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's textures: Texture, Texture2D, Cubemap, RenderTexture, Graphics.Blit and their enums (CPU pixel arrays).
+// Stand-in for UnityEngine's textures: Texture, Texture2D and Cubemap (CPU pixel arrays), RenderTexture and Graphics.Blit (nothing rendered), their enums.
 using System;
 
 namespace UnityEngine
@@ -6,8 +6,6 @@ namespace UnityEngine
 	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGBAFloat = 20 }
 
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
 	// Thrown by pixel reads and writes on a texture that is not readable.
 	public class UnityException : Exception
@@ -25,10 +23,6 @@ namespace UnityEngine
 		public int width { get { return m_Width; } }
 		public int height { get { return m_Height; } }
 		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-
-		// Level 0 pixels, rows from the bottom (what Graphics.Blit reads).
-		internal virtual Color[] BasePixels() { return new Color[m_Width * m_Height]; }
 
 		internal void CheckReadable()
 		{
@@ -122,7 +116,6 @@ namespace UnityEngine
 		public TextureFormat format { get { return m_Format; } }
 		public int mipmapCount { get { return m_Levels.Length; } }
 
-		internal override Color[] BasePixels() { return m_Levels[0]; }
 
 		public Color GetPixel(int x, int y)
 		{
@@ -214,22 +207,8 @@ namespace UnityEngine
 			return true;
 		}
 
-		// Copies a block of RenderTexture.active (rows from the bottom) to destX, destY.
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
-		{
-			CheckReadable();
-			RenderTexture rt = RenderTexture.active;
-			if (rt == null) return;
-			int sx = (int)source.x, sy = (int)source.y, w = (int)source.width, h = (int)source.height;
-			for (int j = 0; j < h; j++)
-				for (int i = 0; i < w; i++)
-				{
-					int rx = sx + i, ry = sy + j, tx = destX + i, ty = destY + j;
-					if (rx < 0 || ry < 0 || rx >= rt.width || ry >= rt.height || tx >= m_Width || ty >= m_Height) continue;
-					m_Levels[0][ty * m_Width + tx] = Store(rt.pixels[ry * rt.width + rx], m_Format);
-				}
-			if (recalculateMipMaps) BuildMips();
-		}
+		// Nothing is rendered, so there is nothing to read.
+		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
 	}
 
 	public sealed class Cubemap : Texture
@@ -285,21 +264,15 @@ namespace UnityEngine
 						m_Faces[f][i] = Downsample(m_Faces[f][i - 1], LevelSize(i - 1), LevelSize(i - 1), m_Format);
 			if (makeNoLongerReadable) m_Readable = false;
 		}
-
-		internal override Color[] BasePixels() { return m_Faces[0][0]; }
 	}
 
 	public class RenderTexture : Texture
 	{
-		// Rows from the bottom; Camera.Render clears them, Graphics.Blit writes them, ReadPixels reads them.
-		internal Color[] pixels;
-
 		public RenderTexture(int width, int height, int depth)
 		{
 			m_Width = width;
 			m_Height = height;
 			m_Readable = false;
-			pixels = new Color[width * height];
 		}
 
 		public static RenderTexture active { get; set; }
@@ -312,25 +285,13 @@ namespace UnityEngine
 		public static void ReleaseTemporary(RenderTexture temp) { }
 
 		public void DiscardContents() { }
-
-		internal override Color[] BasePixels() { return pixels; }
 	}
 
 	public static class Graphics
 	{
-		public static void Blit(Texture source, RenderTexture dest)
-		{
-			Blit(source, dest, null, -1);
-		}
+		public static void Blit(Texture source, RenderTexture dest) { }
 
-		// Copies the source's pixels into dest, resampled bilinearly; the material pass is not run.
-		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1)
-		{
-			if (source == null || dest == null) return;
-			Color[] src = source.BasePixels();
-			for (int y = 0; y < dest.height; y++)
-				for (int x = 0; x < dest.width; x++)
-					dest.pixels[y * dest.width + x] = Texture.Bilinear(src, source.width, source.height, (x + 0.5f) / dest.width, (y + 0.5f) / dest.height, source.wrapMode);
-		}
+		// Nothing is rendered: the material pass is not run and dest is left as it is.
+		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
 	}
 }

@@ -19,10 +19,7 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color black { get { return new Color(0, 0, 0, 1); } }
 		public static Color red { get { return new Color(1, 0, 0, 1); } }
-		public static Color green { get { return new Color(0, 1, 0, 1); } }
-		public static Color blue { get { return new Color(0, 0, 1, 1); } }
 		public static Color clear { get { return new Color(0, 0, 0, 0); } }
-		public static Color gray { get { return new Color(.5f, .5f, .5f, 1); } }
 
 		public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
 		public Color linear { get { return new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a); } }

@@ -4,10 +4,8 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-		static int s_Seed;
 
-		public static void InitState(int seed) { s_Seed = seed; rng = new System.Random(seed); }
-		public static int seed { get { return s_Seed; } set { InitState(value); } }
+		public static void InitState(int seed) { rng = new System.Random(seed); }
 
 		// [0, 1] with both ends included.
 		public static float value { get { return rng.Next(0, 16777217) / 16777216f; } }

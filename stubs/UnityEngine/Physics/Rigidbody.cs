@@ -18,7 +18,6 @@ namespace UnityEngine
 		// Radians per second, as in Unity.
 		public Vector3 angularVelocity { get { return m_AngularVelocity; } set { m_AngularVelocity = value; m_Sleeping = false; } }
 		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 		public bool freezeRotation { get; set; }
@@ -60,7 +59,7 @@ namespace UnityEngine
 			Collider own = OwnCollider(true);
 			if (isKinematic || m_Sleeping) { m_Touching.Clear(); return; }
 			if (useGravity) acceleration += Physics.gravity;
-			m_Velocity = (m_Velocity + acceleration * dt) * Math.Max(0f, 1f - drag * dt);
+			m_Velocity = m_Velocity + acceleration * dt;
 			m_AngularVelocity = Vector3.ClampMagnitude(m_AngularVelocity + angular * dt, MaxAngularVelocity);
 			if (!freezeRotation && m_AngularVelocity.sqrMagnitude > 0f)
 				transform.rotation = Quaternion.AngleAxis(m_AngularVelocity.magnitude * dt * Mathf.Rad2Deg, m_AngularVelocity) * transform.rotation;

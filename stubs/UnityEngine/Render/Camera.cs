@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Camera: view settings, Camera.main, ScreenPointToRay and rendering as OnPostRender.
+// Stand-in for UnityEngine.Camera: view settings, Camera.main and ScreenPointToRay; it renders nothing.
 using System;
 
 namespace UnityEngine
@@ -41,24 +41,8 @@ namespace UnityEngine
 			return new Ray(transform.position + rot * (local * nearClipPlane), rot * local);
 		}
 
-		// Clears the target to the background colour and sends OnPostRender with RenderTexture.active = target.
-		public void Render()
-		{
-			RenderTexture previous = RenderTexture.active;
-			RenderTexture.active = targetTexture;
-			if (targetTexture != null && clearFlags == CameraClearFlags.SolidColor)
-				for (int i = 0; i < targetTexture.pixels.Length; i++) targetTexture.pixels[i] = backgroundColor;
-			gameObject.SendMessage("OnPostRender", null, SendMessageOptions.DontRequireReceiver);
-			RenderTexture.active = previous;
-		}
-
-		public void RenderWithShader(Shader shader, string replacementTag) { Render(); }
+		public void RenderWithShader(Shader shader, string replacementTag) { }
 
 		public bool RenderToCubemap(Cubemap cubemap) { return false; }
-
-		internal override void EngineUpdate()
-		{
-			if (enabled) Render();
-		}
 	}
 }

@@ -24,7 +24,6 @@ namespace UnityEngine.StandIn
 		// A touch or click at screen pixel (x, y): GetMouseButtonDown(0) is true for the next frame.
 		public static void Tap(float x, float y) { Input.Press(new Vector3(x, y, 0f)); }
 
-		public static void SetAxis(string axisName, float value) { Input.SetAxis(axisName, value); }
 
 		// A fresh player: no objects, time at zero, prefs read again from their file.
 		public static void Reset()
