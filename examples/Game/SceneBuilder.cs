@@ -33,7 +33,6 @@ namespace GameExample
 		public static AudioEngine Audio { get; private set; }
 		public static PHDynamicJoystick Joystick { get; private set; }
 		public static Image Fader { get; private set; }
-		public static Transform Player { get; private set; }
 
 		static GameController gc;
 		static Material s_Blank;
@@ -58,14 +57,12 @@ namespace GameExample
 
 		// A fresh player: resets the host, registers the "Game" scene, builds the Preloader scene and runs frames until
 		// the Preloader has loaded "Game". Random is seeded, so a session replays alike. Returns what was printed meanwhile.
-		public static string Start() { return Start(1); }
-
-		public static string Start(int seed)
+		public static string Start()
 		{
 			return Commands.Capture(delegate
 			{
 				Host.Reset();
-				UnityEngine.Random.InitState(seed);
+				UnityEngine.Random.InitState(1);
 				CrossPlatformInputManager.SetButtonUp("Fire1");
 				Game = null;
 				Host.RegisterScene("Game", BuildGame);
@@ -254,7 +251,6 @@ namespace GameExample
 			MouseLook_x look = player.AddComponent<MouseLook_x>();
 			look.phJoy = Joystick;
 			player.AddComponent<Inaccuracy>().player = player.transform;
-			Player = player.transform;
 			gc.player = player.transform;
 			gc.mouseLook = look;
 

@@ -18,10 +18,10 @@ namespace UnityEngine
 		internal static List<T> Live<T>() where T : class
 		{
 			var list = new List<T>();
-			foreach (GameObject go in objects.ToArray())
+			foreach (GameObject go in objects)
 			{
 				if (!go.activeInHierarchy) continue;
-				foreach (Component c in go.components.ToArray())
+				foreach (Component c in go.components)
 					if (c is T t && !c.m_Destroyed) list.Add(t);
 			}
 			return list;
@@ -38,8 +38,6 @@ namespace UnityEngine
 			s_Methods[key] = m;
 			return m;
 		}
-
-		internal static bool Has(MonoBehaviour mb, string name) { return Find(mb.GetType(), name) != null; }
 
 		internal static object Call(MonoBehaviour mb, string name, object arg)
 		{
@@ -87,7 +85,7 @@ namespace UnityEngine
 				{
 					var mb = c as MonoBehaviour;
 					if (mb == null || mb.m_Destroyed) continue;
-					if (nowActive) { if (o.activeInHierarchy) Activate(mb); }
+					if (nowActive) Activate(mb);
 					else
 					{
 						StopCoroutines(mb, null);
@@ -111,7 +109,7 @@ namespace UnityEngine
 			int first = objects.Count;
 			try { builder(); }
 			finally { loading = false; }
-			foreach (GameObject go in objects.GetRange(first, objects.Count - first).ToArray())
+			foreach (GameObject go in objects.GetRange(first, objects.Count - first))
 				if (go.transform.parent == null && go.activeSelf && !go.m_Destroyed) ActivationChanged(go, true);
 		}
 
@@ -145,7 +143,6 @@ namespace UnityEngine
 			co.wait = co.routine.Current;
 			co.yieldFrame = Time.frameCount;
 			co.yieldTime = Time.time;
-			co.yieldRealTime = Time.realtimeSinceStartup;
 		}
 
 		static void Finish(Coroutine co)
@@ -183,7 +180,7 @@ namespace UnityEngine
 		static void CallAll(string message, bool started)
 		{
 			foreach (MonoBehaviour mb in Live<MonoBehaviour>())
-				if (mb.m_Awoken && mb.isActiveAndEnabled && mb.m_Started == started && (!started || Has(mb, message)))
+				if (mb.m_Awoken && mb.isActiveAndEnabled && mb.m_Started == started)
 				{
 					if (!started) mb.m_Started = true;
 					Invoke(mb, message, null);

@@ -23,7 +23,7 @@ namespace UnityEngine
 		internal string methodName;
 		internal object wait;
 		internal int yieldFrame;
-		internal float yieldTime, yieldRealTime;
+		internal float yieldTime;
 		internal bool stopped, done;
 	}
 

@@ -15,17 +15,17 @@ namespace UnityEngine
 
 	public sealed class Mesh : Object
 	{
-		Vector3[] m_Vertices = new Vector3[0];
-		Vector3[] m_Normals = new Vector3[0];
-		Vector4[] m_Tangents = new Vector4[0];
-		Vector4[][] m_UVs = { new Vector4[0], new Vector4[0], new Vector4[0], new Vector4[0] };
-		Color[] m_Colors = new Color[0];
-		BoneWeight[] m_BoneWeights = new BoneWeight[0];
-		Matrix4x4[] m_Bindposes = new Matrix4x4[0];
-		List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
+		Vector3[] m_Vertices, m_Normals;
+		Vector4[] m_Tangents;
+		Vector4[][] m_UVs = new Vector4[4][];
+		Color[] m_Colors;
+		BoneWeight[] m_BoneWeights;
+		Matrix4x4[] m_Bindposes;
+		List<int[]> m_SubMeshes;
 
 		public Mesh()
 		{
+			Clear();
 			isReadable = true;
 		}
 
@@ -122,8 +122,8 @@ namespace UnityEngine
 			Vector3 min = m_Vertices[0], max = m_Vertices[0];
 			foreach (Vector3 v in m_Vertices)
 			{
-				min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
-				max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
+				min = Vector3.Min(min, v);
+				max = Vector3.Max(max, v);
 			}
 			bounds = new Bounds((min + max) * 0.5f, max - min);
 		}
@@ -145,8 +145,9 @@ namespace UnityEngine
 			m_Normals = n;
 		}
 
-		// Every instance adds all its mesh's vertices and the triangles of its subMeshIndex; channels any source
-		// has are filled with zero (colours: white) for sources without them. Skin data is not combined.
+		// Every instance adds all its mesh's vertices moved by its transform and the triangles of its subMeshIndex, all
+		// into one sub-mesh (the only way it is called); channels any source has are filled with zero (colours: white)
+		// for sources without them. Skin data is not combined.
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
 		{
 			bool hasNormals = false, hasTangents = false, hasColors = false;
@@ -165,7 +166,6 @@ namespace UnityEngine
 			List<Vector4> tangents = new List<Vector4>();
 			List<Color> colors = new List<Color>();
 			List<Vector4>[] uvs = { new List<Vector4>(), new List<Vector4>(), new List<Vector4>(), new List<Vector4>() };
-			List<int[]> subMeshes = new List<int[]>();
 			List<int> merged = new List<int>();
 
 			foreach (CombineInstance ci in combine)
@@ -176,21 +176,17 @@ namespace UnityEngine
 				Matrix4x4 normalMatrix = ci.transform.inverse.transpose;
 				for (int i = 0; i < count; i++)
 				{
-					vertices.Add(useMatrices ? ci.transform.MultiplyPoint3x4(m.m_Vertices[i]) : m.m_Vertices[i]);
+					vertices.Add(ci.transform.MultiplyPoint3x4(m.m_Vertices[i]));
 					if (hasNormals)
 					{
 						Vector3 n = m.m_Normals.Length == count ? m.m_Normals[i] : Vector3.zero;
-						normals.Add(useMatrices ? normalMatrix.MultiplyVector(n).normalized : n);
+						normals.Add(normalMatrix.MultiplyVector(n).normalized);
 					}
 					if (hasTangents)
 					{
 						Vector4 t = m.m_Tangents.Length == count ? m.m_Tangents[i] : Vector4.zero;
-						if (useMatrices)
-						{
-							Vector3 d = ci.transform.MultiplyVector(new Vector3(t.x, t.y, t.z)).normalized;
-							t = new Vector4(d.x, d.y, d.z, t.w);
-						}
-						tangents.Add(t);
+						Vector3 d = ci.transform.MultiplyVector(new Vector3(t.x, t.y, t.z)).normalized;
+						tangents.Add(new Vector4(d.x, d.y, d.z, t.w));
 					}
 					if (hasColors) colors.Add(m.m_Colors.Length == count ? m.m_Colors[i] : Color.white);
 					for (int c = 0; c < 4; c++)
@@ -198,8 +194,7 @@ namespace UnityEngine
 				}
 				int[] tris = m.GetTriangles(ci.subMeshIndex);
 				for (int i = 0; i < tris.Length; i++) tris[i] += offset;
-				if (mergeSubMeshes) merged.AddRange(tris);
-				else subMeshes.Add(tris);
+				merged.AddRange(tris);
 			}
 
 			Clear();
@@ -208,8 +203,7 @@ namespace UnityEngine
 			m_Tangents = tangents.ToArray();
 			m_Colors = colors.ToArray();
 			for (int c = 0; c < 4; c++) m_UVs[c] = uvs[c].ToArray();
-			if (mergeSubMeshes) subMeshes.Add(merged.ToArray());
-			if (subMeshes.Count > 0) m_SubMeshes = subMeshes;
+			m_SubMeshes = new List<int[]> { merged.ToArray() };
 			RecalculateBounds();
 		}
 	}

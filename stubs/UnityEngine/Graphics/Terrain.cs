@@ -24,8 +24,8 @@ namespace UnityEngine
 			if (d == null) return 0;
 			Vector3 local = worldPosition - transform.position;
 			int res = d.heightmapResolution;
-			float fx = Clamp01(local.x / d.size.x) * (res - 1);
-			float fz = Clamp01(local.z / d.size.z) * (res - 1);
+			float fx = Mathf.Clamp01(local.x / d.size.x) * (res - 1);
+			float fz = Mathf.Clamp01(local.z / d.size.z) * (res - 1);
 			int x0 = (int)fx, z0 = (int)fz;
 			int x1 = Math.Min(x0 + 1, res - 1), z1 = Math.Min(z0 + 1, res - 1);
 			float tx = fx - x0, tz = fz - z0;
@@ -35,7 +35,6 @@ namespace UnityEngine
 			return (near * (1 - tz) + far * tz) * d.size.y;
 		}
 
-		static float Clamp01(float v) { return v < 0 ? 0 : (v > 1 ? 1 : v); }
 	}
 
 	public sealed class TerrainData : Object
@@ -67,7 +66,7 @@ namespace UnityEngine
 				for (int x = 0; x < heights.GetLength(1); x++)
 				{
 					float v = heights[y, x];
-					this.heights[yBase + y, xBase + x] = v < 0 ? 0 : (v > 1 ? 1 : v);
+					this.heights[yBase + y, xBase + x] = Mathf.Clamp01(v);
 				}
 		}
 

@@ -67,8 +67,7 @@ namespace UnityEngine
 
 		static float Q8(float v)
 		{
-			v = v < 0 ? 0 : (v > 1 ? 1 : v);
-			return (float)Math.Round(v * 255f, MidpointRounding.AwayFromZero) / 255f;
+			return (float)Math.Round(Mathf.Clamp01(v) * 255f, MidpointRounding.AwayFromZero) / 255f;
 		}
 
 		// Next mip level by 2x2 box filter (edges clamp for odd or 1-pixel sizes).

@@ -56,8 +56,8 @@ namespace UnityEngine
 		{
 			Vector3 acceleration = m_Acceleration, angular = m_AngularAcceleration;
 			m_Acceleration = m_AngularAcceleration = Vector3.zero;
-			Collider own = OwnCollider(true);
 			if (isKinematic || m_Sleeping) { m_Touching.Clear(); return; }
+			Collider own = OwnCollider(true);
 			if (useGravity) acceleration += Physics.gravity;
 			m_Velocity = m_Velocity + acceleration * dt;
 			m_AngularVelocity = Vector3.ClampMagnitude(m_AngularVelocity + angular * dt, MaxAngularVelocity);
