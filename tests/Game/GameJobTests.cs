@@ -163,7 +163,7 @@ namespace Tests.Game
 			Assert.Equal(GS.LEVELMENU, State);
 			Assert.Equal(new[] { "12000", "3 / 30" }, new[] { Text("Gold"), Text("Stars") });
 			Assert.True(Shown("Select Star 3"));
-			Do("click LevelSelect SelectLevel 1", "wait 1", "tap 640 360", "wait 1.5");
+			StartLevel(2);
 			Assert.Equal("LEVEL 2", Text("Level"));
 		}
 
@@ -217,7 +217,6 @@ namespace Tests.Game
 		}
 
 		static void Next(int level) { Do("click GameController QuitLevel", "wait 1"); StartLevel(level); }
-		static float Angle(float a) { return a > 180f ? a - 360f : a; }
 
 		[Fact]
 		public void G10_EnemiesWalkTheirRouteAttackAtItsEndDieFromAnArrowAndRespawn()

@@ -6,7 +6,6 @@ using GameExample;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
 namespace Tests.Game
@@ -40,7 +39,6 @@ namespace Tests.Game
 		// The game started again on the same prefs folder: the next run of the player.
 		public static string Restart()
 		{
-			CrossPlatformInputManager.SetButtonUp("Fire1");
 			string output = SceneBuilder.Start();
 			Assert.Contains("scene Game loaded", output);
 			Assert.DoesNotContain("error: ", output);
@@ -99,7 +97,8 @@ namespace Tests.Game
 			return s.ToString();
 		}
 
-		public static float Yaw { get { float y = Gc.player.eulerAngles.y % 360f; return y > 180f ? y - 360f : y; } }
+		public static float Yaw { get { return Angle(Gc.player.eulerAngles.y); } }
+		public static float Angle(float a) { return a > 180f ? a - 360f : a; }
 
 		// Level 1's three targets stand in the bow's line: three straight shots hit their centres; then the count-up ends.
 		public static void ClearLevel1()

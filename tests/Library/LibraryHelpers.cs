@@ -19,11 +19,11 @@ namespace Tests.Library
 			return texture;
 		}
 
-		// A quad facing up, x and z from 0 to size, uv from uvMin to uvMax; vertices (0,0) (1,0) (0,1) (1,1).
-		public static Mesh Quad(float size = 1, float uvMin = 0, float uvMax = 1)
+		// A unit quad facing up, uv from uvMin to uvMax; vertices (0,0) (1,0) (0,1) (1,1).
+		public static Mesh Quad(float uvMin = 0, float uvMax = 1)
 		{
 			Mesh mesh = new Mesh { name = "Quad" };
-			mesh.vertices = new Vector3[] { new Vector3(0, 0, 0), new Vector3(size, 0, 0), new Vector3(0, 0, size), new Vector3(size, 0, size) };
+			mesh.vertices = new Vector3[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 0, 1), new Vector3(1, 0, 1) };
 			mesh.uv = new Vector2[] { new Vector2(uvMin, uvMin), new Vector2(uvMax, uvMin), new Vector2(uvMin, uvMax), new Vector2(uvMax, uvMax) };
 			mesh.triangles = new int[] { 0, 2, 1, 2, 3, 1 };
 			mesh.RecalculateNormals();
@@ -85,13 +85,21 @@ namespace Tests.Library
 
 		public static Mesh Bake(Renderer renderer, params MMData[] data)
 		{
-			MMGenerator.CONVERTION_INFO[] info;
-			string[] full;
-			return MMGenerator.MaterializeMesh(renderer, out info, out full, data);
+			Mesh mesh;
+			Check(renderer, out mesh, data);
+			return mesh;
 		}
 
-		// Heights rise along z from 0 to size.y; layer weights are the same everywhere.
-		public static Terrain Ramp(float grassWeight = 0.25f)
+		public static MMGenerator.CONVERTION_INFO[] Check(Renderer renderer, out Mesh mesh, params MMData[] data)
+		{
+			MMGenerator.CONVERTION_INFO[] info;
+			string[] full;
+			mesh = MMGenerator.MaterializeMesh(renderer, out info, out full, data);
+			return info;
+		}
+
+		// Heights rise along z from 0 to size.y; layer weights (grass 0.25, rock 0.75) are the same everywhere.
+		public static Terrain Ramp()
 		{
 			TerrainData data = new TerrainData();
 			data.heightmapResolution = 9;
@@ -105,7 +113,7 @@ namespace Tests.Library
 			data.alphamapResolution = 8;
 			float[,,] weights = new float[8, 8, 2];
 			for (int y = 0; y < 8; y++)
-				for (int x = 0; x < 8; x++) { weights[y, x, 0] = grassWeight; weights[y, x, 1] = 1 - grassWeight; }
+				for (int x = 0; x < 8; x++) { weights[y, x, 0] = 0.25f; weights[y, x, 1] = 0.75f; }
 			data.SetAlphamaps(0, 0, weights);
 			Terrain terrain = new GameObject("Ramp").AddComponent<Terrain>();
 			terrain.terrainData = data;

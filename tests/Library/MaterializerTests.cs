@@ -28,7 +28,7 @@ namespace Tests.Library
 		[Fact]
 		public void L1_Original_BakesTintTimesTheTexelsUnderTheUVs()
 		{
-			Mesh source = Quad(1, 0.25f, 0.75f);
+			Mesh source = Quad(0.25f, 0.75f);
 			Texture2D texture = Tex(2, 2, Color.white, new Color(0, 0, 1, 1), new Color(0, 1, 0, 1), new Color(0.6f, 0.6f, 0.6f, 1));
 			Mesh mesh = Bake(Obj(source, Mat(new Color(1, 0.4f, 1, 1), texture)), Tx());
 
@@ -281,13 +281,6 @@ namespace Tests.Library
 
 		// ---------------------------------------------------------------- L5 Displace
 
-		static MeshRenderer DisplaceObj(Mesh mesh, Texture2D texture)
-		{
-			Material material = new Material(Shader.Find("Standard"));
-			material.SetTexture("_MainTex", texture);
-			return Obj(mesh, material);
-		}
-
 		[Theory]
 		[InlineData(MMData_MeshDisplace.SAVE_TYPE.DisplaceVertex, 0, 1f, 1f, 1f, 1f)]
 		[InlineData(MMData_MeshDisplace.SAVE_TYPE.SaveToColor, 0, 1f, 0f, 0.5f, 1f)]
@@ -296,7 +289,7 @@ namespace Tests.Library
 		{
 			MMData_MeshDisplace data = new MMData_MeshDisplace { isEnabled = true, textureName = "_MainTex", readFrom = MMData_MeshDisplace.READ_FROM.R,
 				strength = 2, power = power, saveType = saveType, saveChannel = (MMData_MeshDisplace.SAVE_CHANNEL)channel };
-			Mesh mesh = Bake(DisplaceObj(Quad(), Tex(1, 1, new Color(0.5f, 0.25f, 1, 1))), data);
+			Mesh mesh = Bake(Obj(Quad(), Mat(Color.white, Tex(1, 1, new Color(0.5f, 0.25f, 1, 1)))), data);
 
 			Assert.All(mesh.vertices, v => Near(y, v.y));
 			Assert.All(mesh.colors, c => Near(new Color(rgb, rgb, rgb, a), c));
@@ -309,7 +302,7 @@ namespace Tests.Library
 			ramp.wrapMode = TextureWrapMode.Clamp;
 			Mesh source = Quad();
 			MMData_MeshDisplace data = new MMData_MeshDisplace { isEnabled = true, textureName = "_MainTex", readFrom = MMData_MeshDisplace.READ_FROM.R };
-			Mesh mesh = Bake(DisplaceObj(source, ramp), data);
+			Mesh mesh = Bake(Obj(source, Mat(Color.white, ramp)), data);
 
 			Near(1, mesh.vertices[1].y);
 			Near(0, source.vertices[1].y);
@@ -537,14 +530,6 @@ namespace Tests.Library
 		}
 
 		// ---------------------------------------------------------------- L10 Checks
-
-		static Info[] Check(Renderer renderer, out Mesh mesh, params MMData[] data)
-		{
-			MMGenerator.CONVERTION_INFO[] info;
-			string[] full;
-			mesh = MMGenerator.MaterializeMesh(renderer, out info, out full, data);
-			return info;
-		}
 
 		[Fact]
 		public void L10_Checks_RefuseWhatCannotBeBaked()
