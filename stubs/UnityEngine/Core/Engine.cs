@@ -39,9 +39,10 @@ namespace UnityEngine
 			return m;
 		}
 
-		internal static object Call(MonoBehaviour mb, string name, object arg)
+		internal static object Call(MonoBehaviour mb, string name, object arg) { return Run(mb, Find(mb.GetType(), name), arg); }
+
+		static object Run(MonoBehaviour mb, MethodInfo m, object arg)
 		{
-			MethodInfo m = Find(mb.GetType(), name);
 			if (m == null) return null;
 			try
 			{
@@ -56,9 +57,9 @@ namespace UnityEngine
 
 		internal static bool Invoke(MonoBehaviour mb, string name, object arg)
 		{
-			if (Find(mb.GetType(), name) == null) return false;
-			Call(mb, name, arg);
-			return true;
+			MethodInfo m = Find(mb.GetType(), name);
+			Run(mb, m, arg);
+			return m != null;
 		}
 
 		// Awake (once) and OnEnable for a component that has just become live.
