@@ -145,6 +145,8 @@ public class AudioEngine : MonoBehaviour {
 		if(!musicMuted)
 		{
 			musicMuted = true;
+			// A running fade would otherwise keep setting the volume.
+			StopAllCoroutines();
 			audioMixer.SetFloat("musicVolume", -80);
 			musicText.text = "MUSIC: OFF";
 		}

@@ -83,6 +83,7 @@ public class BoomTarget : TargetBase {
 					yield return new WaitForSeconds (delayTime);
 					rb.velocity = Vector3.zero;
 					rb.angularVelocity = Vector3.zero;
+					rb.isKinematic = true;
 					tr.position = startPos;
 					tr.rotation = startRot;
 					rend.enabled = false;
@@ -145,6 +146,7 @@ public class BoomTarget : TargetBase {
 		yield return new WaitForSeconds(unfreezeDelay);
 
 		freezed = false;
+		blocked = false;
 		if(!hasTrigger && !target.IsDisabled())
 			StartCoroutine (Impulse ());
 		if(target.IsDisabled()){

@@ -69,7 +69,7 @@ public class CameraRoute : MonoBehaviour {
 			index += 2;
 
 			// After the last pair, the route starts over from the first.
-			if(index > waypoints.Length-1)
+			if(index > waypoints.Length-2)
 				index = 0;
 
 			tr.position = waypoints[index].position;

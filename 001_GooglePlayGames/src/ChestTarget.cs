@@ -56,9 +56,8 @@ public class ChestTarget : TargetBase {
 
 					//OPEN
 					while (t < 1f) {
-						// Only the x angle is animated. startRot.y and z are quaternion
-						// components, not degrees, and are passed in as they are.
-						tr.localRotation = Quaternion.Euler(-100*t, startRot.y, startRot.z);
+						// Only the x angle is animated; the start yaw and roll are kept.
+						tr.localRotation = Quaternion.Euler(-100*t, startRot.eulerAngles.y, startRot.eulerAngles.z);
 						// While frozen, the step taken here cancels the step after the yield, so t
 						// holds still during every phase.
 						if(freezed){
@@ -67,7 +66,7 @@ public class ChestTarget : TargetBase {
 						yield return null;
 						t += (Time.deltaTime * openCloseSpeed);
 					}
-					tr.localRotation = Quaternion.Euler(-100, startRot.y, startRot.z);
+					tr.localRotation = Quaternion.Euler(-100, startRot.eulerAngles.y, startRot.eulerAngles.z);
 
 					t = 0f;
 					//WAIT
@@ -82,14 +81,14 @@ public class ChestTarget : TargetBase {
 					//CLOSE
 					t = 1f;
 					while (t > 0f) {
-						tr.localRotation = Quaternion.Euler(-100*t, startRot.y, startRot.z);
+						tr.localRotation = Quaternion.Euler(-100*t, startRot.eulerAngles.y, startRot.eulerAngles.z);
 						if(freezed){
 							t += (Time.deltaTime * openCloseSpeed);
 						}
 						yield return null;
 						t -= (Time.deltaTime * openCloseSpeed);
 					}
-					tr.localRotation = Quaternion.Euler(0, startRot.y, startRot.z);
+					tr.localRotation = Quaternion.Euler(0, startRot.eulerAngles.y, startRot.eulerAngles.z);
 					// Triggered chests open once per Trigger; the target stays shown after
 					// closing.
 					if(hasTrigger || target.IsDisabled()){

@@ -7,8 +7,7 @@ using UnityEngine;
 public class DeadParticleSpawner : MonoBehaviour {
 
   /// <summary>
-  /// The pool holds 7 entries; a pool object with more than 7 children throws in Awake, and with
-  /// fewer, unused entries stay null.
+  /// The pool holds one entry for each child of the pool object.
   /// </summary>
   ParticleSystem[] deadParticles;
 
@@ -16,7 +15,7 @@ public class DeadParticleSpawner : MonoBehaviour {
     Awake() is called to get a reference to the particles in the pool.
   */
   void Awake(){
-    deadParticles = new ParticleSystem[7];
+    deadParticles = new ParticleSystem[transform.childCount];
     for(int i = 0; i < transform.childCount; i++) {
       deadParticles[i] = transform.GetChild(i).GetComponent<ParticleSystem>();
     }

@@ -67,7 +67,7 @@ public class FlyingFishTarget : TargetBase {
 		// holds the fish mid-air.
 		if(Time.timeScale > 0 && !hidden && !freezed){
 			velocityY += gravity * Time.deltaTime*timeScaler;
-			// positionY is a separate field from tr.position; Jump does not reset it.
+			// positionY is a separate field from tr.position; Jump resets it to the start height.
 			positionY += velocityY * Time.deltaTime*timeScaler;
 			tr.position = new Vector3(tr.position.x, positionY, tr.position.z);
 			// Forward movement is per frame, not scaled by deltaTime, so speed depends on frame
@@ -101,6 +101,7 @@ public class FlyingFishTarget : TargetBase {
 				yield return new WaitForSeconds (startDelay);
 			if(!target.IsDisabled()){
 				tr.position = startPosition;
+				positionY = startPosition.y;
 				// The end-of-frame wait before showing and again before unhiding keeps Update from
 				// moving the fish before its reset pose is drawn.
 				yield return new WaitForEndOfFrame();

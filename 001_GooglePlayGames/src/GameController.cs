@@ -506,7 +506,11 @@ public class GameController : MonoBehaviour
 		yield return new WaitForSeconds(0.5f);
 
 		levelFailedWrapper.gameObject.SetActive(false);
+		levelCompleteWrapper.gameObject.SetActive(false);
 		levelCompleteUI.SetActive(false);
+		levelCompleteStar1.gameObject.SetActive(false);
+		levelCompleteStar2.gameObject.SetActive(false);
+		levelCompleteStar3.gameObject.SetActive(false);
 
 		score = 0;
 		levelTargetCount = 0;

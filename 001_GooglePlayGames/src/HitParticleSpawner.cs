@@ -12,8 +12,8 @@ public class HitParticleSpawner : MonoBehaviour {
     Awake() is called to get a reference to the particles in the pool.
   */
   void Awake(){
-    // The pool has a fixed size of 7; this needs at most 7 children under the pool object.
-    hitParticles = new ParticleSystem[7];
+    // The pool holds one emitter for each child of the pool object.
+    hitParticles = new ParticleSystem[transform.childCount];
     for(int i = 0; i < transform.childCount; i++) {
       hitParticles[i] = transform.GetChild(i).GetComponent<ParticleSystem>();
     }

@@ -39,8 +39,10 @@ public class LumberATarget : TargetBase {
 		rb.angularVelocity = Vector3.zero;
 		rb.useGravity = false;
 		rb.isKinematic = true;
+		blocked = false;
 
-		StartTarget();
+		if(!hasTrigger)
+			StartTarget();
 	}
 
 	void OnDisable(){
@@ -49,11 +51,12 @@ public class LumberATarget : TargetBase {
 	}
 
 	void StartTarget(){
-		StartCoroutine(ThrowTarget());
+		StartCoroutine(ThrowTarget(true));
 	}
 
-	IEnumerator ThrowTarget(){
-		if(!hasTrigger && !target.IsDisabled())
+	IEnumerator ThrowTarget(bool wait){
+		// Only the first throw waits startTime; the loop's later throws pass false.
+		if(wait && !hasTrigger && !target.IsDisabled())
 			yield return new WaitForSeconds(startTime);
 		anim.Play("Lumbering");
 		// The half second lets the throw animation reach its release point before the impulse.
@@ -75,7 +78,7 @@ public class LumberATarget : TargetBase {
 		// apart; delayTime below 1 waits no extra time.
 		yield return new WaitForSeconds(delayTime-1);
 		if(!hasTrigger && !target.IsDisabled())
-			StartTarget();
+			StartCoroutine(ThrowTarget(false));
 	}
 
 	public override void Trigger(){

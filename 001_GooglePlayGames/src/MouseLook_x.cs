@@ -187,6 +187,7 @@ public class MouseLook_x : MonoBehaviour
         StopAllCoroutines();
         inaccuracyX = 0f;
         inaccuracyY = 0f;
+        damp = 15;
         phJoy.Reset();
     }
 
@@ -203,6 +204,7 @@ public class MouseLook_x : MonoBehaviour
         inaccuracyY = 0F;
         newRotationX = 0f;
         newRotationY = 0f;
+        damp = 15;
     }
 
     private float GetEaseInCubic(float t, float b, float c, float d)

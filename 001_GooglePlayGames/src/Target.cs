@@ -165,8 +165,8 @@ public class Target : MonoBehaviour {
 	
 	public bool IsDisabled()
 	{
-		// Reports the hit flag, which a hit sets and only ResetTarget clears.
-		return hitted;
+		// Set by a hit or DisableTarget, cleared by ResetTarget or EnableTarget.
+		return disabled;
 	}
 	
 	//-----------------------------------------------------------------------

@@ -162,6 +162,7 @@ public class TargetMover : TargetBase {
 
 		if(!freezed && !target.IsDisabled())
 		{
+			freezed = true;
 			// Stopping every coroutine is what halts movement; UnFreeze restarts it.
 			StopAllCoroutines();
 			StartCoroutine(UnFreeze());

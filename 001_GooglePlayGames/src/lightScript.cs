@@ -19,9 +19,9 @@ public class lightScript : MonoBehaviour
     {
         if (Impact)
         {
-            // The per-frame step grows with frame rate. At 60 fps it is 60 * 49 * 0.0001 = 0.294,
-            // so the light reaches 0 in about 24 frames.
-            gameObject.GetComponent<Light>().intensity = gameObject.GetComponent<Light>().intensity - (((1 / Time.deltaTime) * Sqr) * 0.0001f);
+            // The step follows frame time: each 1/60 s takes 60 * 49 * 0.0001 = 0.294, so the light
+            // reaches 0 in about 0.4 s at any frame rate, and holds while paused.
+            gameObject.GetComponent<Light>().intensity = gameObject.GetComponent<Light>().intensity - (((Time.deltaTime * 3600) * Sqr) * 0.0001f);
             if (gameObject.GetComponent<Light>().intensity <= 0)
             {
                 Destroy(gameObject);

@@ -19,9 +19,9 @@ public class lightScriptLong : MonoBehaviour
     {
         if (Impact)
         {
-            // At 60 fps the per-frame step is 60 * 25 * 0.00005 = 0.075, so the light reaches 0 in
-            // about 67 frames.
-            gameObject.GetComponent<Light>().intensity = gameObject.GetComponent<Light>().intensity - (((1 / Time.deltaTime) * Sqr) * 0.00005f);
+            // The step follows frame time: each 1/60 s takes 60 * 25 * 0.00005 = 0.075, so the light
+            // reaches 0 in about 1.1 s at any frame rate.
+            gameObject.GetComponent<Light>().intensity = gameObject.GetComponent<Light>().intensity - (((Time.deltaTime * 3600) * Sqr) * 0.00005f);
             if (gameObject.GetComponent<Light>().intensity <= 0)
             {
                 Destroy(gameObject);

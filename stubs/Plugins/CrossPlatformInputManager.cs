@@ -28,6 +28,8 @@ namespace UnityStandardAssets.CrossPlatformInput
 		// A later axis with the same name takes the place of the earlier one.
 		public static void RegisterVirtualAxis(VirtualAxis axis) { s_Axes[axis.name] = axis; }
 
+		public static void UnRegisterVirtualAxis(string name) { s_Axes.Remove(name); }
+
 		public static float GetAxis(string name)
 		{
 			VirtualAxis axis;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using GameExample;
 using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 using static Tests.Game.Play;
 using GS = GameController.GameState;
@@ -137,6 +138,9 @@ namespace Tests.Game
 			Assert.InRange(Yaw, -0.1f, 0.1f);
 			Turn(0, 100);
 			Assert.InRange(Gc.player.eulerAngles.x, 344.9f, 345.1f);
+			// Mended: leaving a level mid-drag drops the stick's axes with the level's UI.
+			Do("touch 640 360", "move 740 360", "click GameController QuitLevel", "wait 1");
+			Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Horizontal"));
 		}
 
 		[Fact]
@@ -262,7 +266,10 @@ namespace Tests.Game
 			Assert.DoesNotContain(": hit", Do("show"));
 			Shoot(); Shoot(); Shoot();
 			Assert.Equal(GS.LEVELCOMPLETE, State);
-			Do("click GameController RestartLevel", "wait 1.5", "click GameController PauseGame", "click GameController QuitLevel", "wait 1");
+			// Mended: a restart from the complete screen puts its wrapper and stars away.
+			Do("wait 5", "click GameController RestartLevel", "wait 1.5");
+			Assert.False(Gc.levelCompleteWrapper.gameObject.activeSelf || Gc.levelCompleteStar1.gameObject.activeSelf);
+			Do("click GameController PauseGame", "click GameController QuitLevel", "wait 1");
 			Assert.Equal(GS.LEVELMENU, State);
 			Assert.True(Time.timeScale == 1f && !SceneBuilder.Levels[0].activeSelf && !Gc.player.gameObject.activeSelf && Shown("Level Select"));
 		}
@@ -276,6 +283,8 @@ namespace Tests.Game
 			Turn(100);
 			Shoot();
 			Assert.Equal(GS.LEVELCOMPLETE, State);
+			// A sixth waypoint leaves the last start point without a heading point: the route starts over there (mended).
+			new GameObject("Credits Waypoint 6").transform.parent = Obj("Credits Route").transform;
 			Do("wait 5", "click GameController BackToLevelSelection", "wait 1");
 			Assert.Equal(GS.CREDITS, State);
 			Assert.True(Shown("Credits") && !SceneBuilder.Levels[9].activeSelf && !Shown("Level Select"));
@@ -285,6 +294,7 @@ namespace Tests.Game
 			Vector3 cam = At("Credits Camera");
 			Do("wait 1");
 			Assert.True(Tint("Credits Text").a > 0.5f && At("Credits Camera") != cam);
+			Assert.True(Until(() => Vector3.Distance(At("Credits Camera"), At("Credits Route")) < 7f, 23f));
 			Do("click GameController ExitCreditsScreen", "wait 1.2");
 			Assert.Equal(GS.STARTMENU, State);
 			Assert.True(!Shown("Credits") && Shown("Menu") && Gc.startCam.activeSelf);
@@ -373,6 +383,9 @@ namespace Tests.Game
 			Do("wait 1.5");
 			Assert.Equal("Menu Music", Music);
 			Assert.True(SceneBuilder.Audio.musicSource.isPlaying && SceneBuilder.Audio.audioMixer.GetFloat("musicVolume", out volume) && volume == -3f);
+			// Mended: muting during a track's fade stops the fade, so the music stays off.
+			Do("click GameController ExitLevelSelectScreen", "wait 1.2", "click GameController StartGame", "wait 0.3", "click AudioEngine MuteMusic", "wait 1.5");
+			Assert.True(SceneBuilder.Audio.audioMixer.GetFloat("musicVolume", out volume) && volume == -80f);
 		}
 
 		[Fact]

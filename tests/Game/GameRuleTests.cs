@@ -1,4 +1,4 @@
-// The rules the game jobs rest on, and the five faults mended in the first commit's game scripts, played as in GameJobTests.
+// The rules the game jobs rest on, and the faults mended in the first commit's game scripts, played as in GameJobTests.
 using System.Linq;
 using GameExample;
 using UnityEngine;
@@ -169,6 +169,58 @@ namespace Tests.Game
 			Assert.InRange(At("Lift").y, rest, rest + 0.6f);
 			Do("wait 5");
 			Assert.InRange(At("Lift").y, rest, rest + 0.6f);
+		}
+
+		[Fact]
+		public void ABoomTargetRestsAtItsStartBetweenLaunchesAndATriggerAfterAFreezeRunsALaunch()
+		{
+			NewPlayer("Level 3=0", "Item2=1");
+			StartLevel(3);
+			float rest = At("Boom Target").y;
+			Turn(100, 0, 2);
+			Do("press Fire1", "wait 0.5", "release Fire1");
+			Assert.True(Until(() => At("Boom Target").y > rest + 1f, 2f));
+			Do("wait 4");
+			Assert.Equal(rest, At("Boom Target").y);
+			Assert.True(Obj("Boom Target").GetComponent<Rigidbody>().isKinematic);
+			Do("press Fire1", "wait 0.5", "release Fire1");
+			Assert.True(Until(() => At("Boom Target").y > rest + 1f, 2f));
+			// Frozen in flight, it thaws and falls where it was; the next trigger still runs a launch back to the start.
+			Do("click GameController UseItem 2", "wait 8.5");
+			Assert.NotEqual(rest, At("Boom Target").y);
+			Do("press Fire1", "wait 0.5", "release Fire1");
+			Assert.True(Until(() => At("Boom Target").y == rest && Obj("Boom Target").GetComponent<Rigidbody>().isKinematic, 4.5f));
+		}
+
+		[Fact]
+		public void AFlyingFishLeapsAsHighEachTime()
+		{
+			NewPlayer("Level 5=0");
+			StartLevel(5);
+			float[] tops = new float[2];
+			for (int leap = 0; leap < 2; leap++)
+			{
+				Assert.True(Until(() => Up("Flying Fish"), 4f));
+				while (Up("Flying Fish")) { tops[leap] = Mathf.Max(tops[leap], At("Flying Fish").y); Do("wait 0.05"); }
+			}
+			Assert.InRange(tops[1], tops[0] - 0.05f, tops[0] + 0.05f);
+		}
+
+		[Fact]
+		public void ATriggeredLumberjackThrowsOnlyOnATriggerAndAgainAfterARestart()
+		{
+			NewPlayer("Level 6=0");
+			StartLevel(6);
+			float rest = At("Log").y;
+			LumberATarget thrower = Obj("Log").GetComponent<LumberATarget>();
+			thrower.hasTrigger = true;
+			for (int run = 0; run < 2; run++)
+			{
+				Do("click GameController RestartLevel", "wait 4");
+				Assert.False(Up("Log"));
+				thrower.Trigger();
+				Assert.True(Until(() => Up("Log") && At("Log").y > rest + 3f, 2f));
+			}
 		}
 	}
 }

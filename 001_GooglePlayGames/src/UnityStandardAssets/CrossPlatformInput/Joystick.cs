@@ -24,7 +24,7 @@ namespace UnityStandardAssets.CrossPlatformInput
         private CrossPlatformInputManager.VirtualAxis m_HorizontalVirtualAxis;
         private CrossPlatformInputManager.VirtualAxis m_VerticalVirtualAxis;
         
-        void Awake()
+        void OnEnable()
         {
             CreateVirtualAxes();
         }
@@ -108,7 +108,8 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         void OnDisable()
         {
-           
+            if (m_UseX) CrossPlatformInputManager.UnRegisterVirtualAxis(horizontalAxisName);
+            if (m_UseY) CrossPlatformInputManager.UnRegisterVirtualAxis(verticalAxisName);
         }
 
         public void SetDynamicStartPosition(Vector3 pos) {
