@@ -99,7 +99,7 @@ namespace VacuumShaders.MeshMaterializer
 
 
             //Check if mesh renderer has materials
-            if (mats == null)
+            if (mats == null || mats.Length == 0)
             {
                 buildInfo.Add(CONVERTION_INFO.Material_Is_Null);
                 buildInfoFull.Add("(" + renderer.name + ") has no materials");
@@ -316,6 +316,7 @@ namespace VacuumShaders.MeshMaterializer
                             {
                                 buildInfo.Add(CONVERTION_INFO.Mesh_Texture_1_Has_No_Mipmaps);
                                 buildInfoFull.Add("(" + renderer.name + ") materials[" + i + "] texture parameter (" + mmMeshMainTexture.texture_1_Name + ") has no mipmaps. Main texture will be baked without mipmaps.");
+                                tempMainTextures[i] = GetTextureCopy(tempMainTextures[i]);
                             }
                             else
                             {
@@ -521,6 +522,7 @@ namespace VacuumShaders.MeshMaterializer
                             {
                                 buildInfo.Add(CONVERTION_INFO.Mesh_Texture_2_Has_No_Mipmaps);
                                 buildInfoFull.Add("(" + renderer.name + ") materials[" + i + "] texture parameter (" + mmMeshMainTexture.texture_2_Name + ") has no mipmaps. Second texture will be baked without mipmaps.");
+                                tempSecondTextures[i] = GetTextureCopy(tempSecondTextures[i]);
                             }
                             else
                             {
@@ -830,6 +832,7 @@ namespace VacuumShaders.MeshMaterializer
                         {
                             buildInfo.Add(CONVERTION_INFO.Lightmap_Has_No_Mipmaps);
                             buildInfoFull.Add("(" + renderer.name + ") lightmap texture has no mipmaps. Lightmap will be baked without mipmaps.");
+                            lightMapTexture = GetTextureCopy(lightMapTexture);
                         }
                         else
                         {
@@ -1036,6 +1039,7 @@ namespace VacuumShaders.MeshMaterializer
                         {
                             buildInfo.Add(CONVERTION_INFO.Displace_Texture_Has_No_Mipmaps);
                             buildInfoFull.Add("(" + renderer.name + ") materials[" + i + "] texture parameter (" + mmMeshDisplace.textureName + ") has no mipmaps. Vertex displace will be baked without mipmaps.");
+                            tempDisplaceTextures[i] = GetTextureCopy(tempDisplaceTextures[i]);
                         }
                         else
                         {

@@ -113,6 +113,7 @@ namespace VacuumShaders.MeshMaterializer
                         {
                             buildInfo.Add(CONVERTION_INFO.Terrain_Splatmap_Has_No_Mipmaps);
                             buildInfoFull.Add("(" + terrain.name + ") splat texture (" + terrain.terrainData.splatPrototypes[i].texture.name + ") has no mipmaps. Terrain texture will be baked without mipmaps.");
+                            splatmaps[i] = GetTextureCopy(splatmaps[i]);
                         }
                         else
                         {
@@ -347,6 +348,7 @@ namespace VacuumShaders.MeshMaterializer
                         {
                             buildInfo.Add(CONVERTION_INFO.Lightmap_Has_No_Mipmaps);
                             buildInfoFull.Add("(" + terrain.name + ") lightmap texture has no mipmaps. Lightmap will be baked without mipmaps.");
+                            lightMapTexture = GetTextureCopy(lightMapTexture);
                         }
                         else
                         {

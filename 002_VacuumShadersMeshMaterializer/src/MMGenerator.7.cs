@@ -38,6 +38,20 @@ namespace VacuumShaders.MeshMaterializer
 
 			return tex;
 		}
+		private static Texture2D GetTextureCopy(Texture2D _srcTexture)
+		{
+			// A full-size copy for a texture that has no mipmaps, so the blur and Cleanup work on the
+			// copy and never on the source asset.
+			Texture2D tex = new Texture2D(_srcTexture.width, _srcTexture.height, TextureFormat.ARGB32, false);
+			tex.name = _srcTexture.name + "_copy";
+			tex.wrapMode = _srcTexture.wrapMode;
+			tex.hideFlags = HideFlags.HideAndDontSave;
+
+			tex.SetPixels(_srcTexture.GetPixels());
+			tex.Apply();
+
+			return tex;
+		}
 		private static Cubemap GetTextureByMipmap(Cubemap _srcTexture, int _mipmap)
 		{
 			// Face size halves per level and never drops below 1, for example 256 >> 3 = 32.
@@ -404,6 +418,9 @@ namespace VacuumShaders.MeshMaterializer
 			renderTexture2 = RenderTexture.GetTemporary(texWidth, texHeight);
 			renderTexture2.wrapMode = TextureWrapMode.Clamp;
 			
+			//save the caller's render target before the blits change it
+			RenderTexture curRenderTexture = RenderTexture.active;
+
 			// Each iteration runs pass 0 and then pass 1, so the result always ends in
 			// renderTexture1.
 			Graphics.Blit(_srcTexture, renderTexture1);
@@ -415,8 +432,6 @@ namespace VacuumShaders.MeshMaterializer
 			}
 			
 			//save blured image to texture
-			RenderTexture curRenderTexture = RenderTexture.active;
-			
 			RenderTexture.active = renderTexture1;
 			if(_dstTexture != null)
 			{

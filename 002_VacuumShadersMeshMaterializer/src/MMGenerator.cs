@@ -245,7 +245,7 @@ namespace VacuumShaders.MeshMaterializer
 
             for (int i = 0; i < meshes.Length; i++)
             {
-                if (meshes[i] != null) { meshes[i].Clear(); meshes[i] = null; }
+                if (meshes[i] != null) { meshes[i].Clear(); UnityEngine.Object.DestroyImmediate(meshes[i]); meshes[i] = null; }
             }
 
             _buildInfo = groupBuildInfo.ToArray();
@@ -301,6 +301,10 @@ namespace VacuumShaders.MeshMaterializer
                 buildStatus == CONVERTION_INFO.Mesh_Is_Not_Readable ||
                 buildStatus == CONVERTION_INFO.TerrainToMesh_Is_Not_Active)
             {
+                terrain.transform.position = terrainOriginalTransform.position;
+                terrain.transform.rotation = terrainOriginalTransform.rotation;
+                terrain.transform.localScale = terrainOriginalTransform.localScale;
+
                 Cleanup();
                 return null;
             }

@@ -417,6 +417,13 @@ namespace Tests.Library
 			Assert.All(mesh.colors, c => Near(new Color(0.75f, 0.25f, 0, 1), c));
 			Assert.All(mesh.tangents, t => Near(new Color(1, 0, 0, -1), new Color(t.x, t.y, t.z, t.w), 1e-3f));
 			Near(5, terrain.transform.position.x, 1e-4f);
+			// Mended: a splat texture without mipmaps, when mipmaps are asked for, is baked from a copy and stays the terrain's.
+			SplatPrototype[] layers = terrain.terrainData.splatPrototypes;
+			layers[1].texture = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+			terrain.terrainData.splatPrototypes = layers;
+			MMGenerator.MaterializeTerrain(terrain, out info, out full, ToMesh(8), new MMData_TerrainTexture { isEnabled = true, useMipmap = true });
+			Assert.Contains(Info.Terrain_Splatmap_Has_No_Mipmaps, info);
+			Assert.True(layers[1].texture);
 		}
 
 		[Fact]
@@ -424,9 +431,12 @@ namespace Tests.Library
 		{
 			MMGenerator.CONVERTION_INFO[] info;
 			string[] full;
-			Assert.Null(MMGenerator.MaterializeTerrain(Ramp(), out info, out full, new MMData_TerrainTexture { isEnabled = true }));
+			Terrain terrain = Ramp();
+			terrain.transform.position = new Vector3(5, 0, 5);
+			Assert.Null(MMGenerator.MaterializeTerrain(terrain, out info, out full, new MMData_TerrainTexture { isEnabled = true }));
 			Assert.Equal(new[] { Info.TerrainToMesh_Is_Not_Active }, info);
 			Assert.Equal(new[] { "Terrain To Mesh converter is not active" }, full);
+			Assert.Equal(new Vector3(5, 0, 5), terrain.transform.position);
 		}
 
 		[Fact]
@@ -560,6 +570,7 @@ namespace Tests.Library
 			Mesh mesh;
 			Assert.Contains(Info.Material_Is_Null, Check(Obj(Quad(), new Material[] { null }), out mesh, Tx()));
 			Near(Color.white, mesh.colors[0]);
+			Assert.Contains(Info.Material_Is_Null, Check(Obj(Quad()), out mesh, Tx()));
 
 			Mesh noUV = Quad();
 			noUV.uv = null;
@@ -573,9 +584,11 @@ namespace Tests.Library
 
 			MMData_MeshTextureAndColor mipAndBlur = Tx();
 			mipAndBlur.texture_1_useMipmap = mipAndBlur.texture_1_useBlur = true;
-			Info[] info = Check(Obj(Quad(), Mat(Color.white, new Texture2D(2, 2, TextureFormat.RGBA32, false))), out mesh, mipAndBlur);
+			Texture2D noMips = new Texture2D(2, 2, TextureFormat.RGBA32, false);
+			Info[] info = Check(Obj(Quad(), Mat(Color.white, noMips)), out mesh, mipAndBlur);
 			Assert.Contains(Info.Mesh_Texture_1_Has_No_Mipmaps, info);
 			Assert.Contains(Info.Missing_Blur_Shader, info);
+			Assert.True(noMips);
 
 			mipAndBlur.texture_1_useBlur = false;
 			mipAndBlur.texture_1_mipmapBias = 1;
