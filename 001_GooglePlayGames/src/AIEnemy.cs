@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /*
-  AIEnemy.cs script which is the superclass of more sepcified enemy scripts like Skeleton, Ork and Mage.
+  AIEnemy.cs script which is the superclass of more sepcified enemy scripts like Skeleton, Orc and Mage.
   The programm takes different attribute values of prefabs and is responsible for their movement and acts in case the player deals damage.
 */
 [RequireComponent(typeof(Rigidbody))]
@@ -66,12 +66,12 @@ public class AIEnemy : MonoBehaviour {
     GetComponent<Rigidbody>().useGravity = false;
     // Random.Range with int arguments excludes the upper bound, so the result is 1 to 5 and one of
     // the five branches always runs.
-    int direction = Random.Range(1, 6);
-    if (direction == 1) activeRouteWaypoints = route1Waypoints;
-    else if (direction == 2) activeRouteWaypoints = route2Waypoints;
-    else if (direction == 3) activeRouteWaypoints = route3Waypoints;
-    else if (direction == 4) activeRouteWaypoints = route4Waypoints;
-    else if (direction == 5) activeRouteWaypoints = route5Waypoints;
+    int route = Random.Range(1, 6);
+    if (route == 1) activeRouteWaypoints = route1Waypoints;
+    else if (route == 2) activeRouteWaypoints = route2Waypoints;
+    else if (route == 3) activeRouteWaypoints = route3Waypoints;
+    else if (route == 4) activeRouteWaypoints = route4Waypoints;
+    else if (route == 5) activeRouteWaypoints = route5Waypoints;
     transform.position = activeRouteWaypoints[0].position;
   }
 
@@ -87,12 +87,12 @@ public class AIEnemy : MonoBehaviour {
     New waypoints are randomly set and the controlling variables are reset for reuse of the prefab.
   */
   public virtual void StartNewJourney() {
-    int direction = Random.Range(1, 6);
-    if (direction == 1) activeRouteWaypoints = route1Waypoints;
-    else if (direction == 2) activeRouteWaypoints = route2Waypoints;
-    else if (direction == 3) activeRouteWaypoints = route3Waypoints;
-    else if (direction == 4) activeRouteWaypoints = route4Waypoints;
-    else if (direction == 5) activeRouteWaypoints = route5Waypoints;
+    int route = Random.Range(1, 6);
+    if (route == 1) activeRouteWaypoints = route1Waypoints;
+    else if (route == 2) activeRouteWaypoints = route2Waypoints;
+    else if (route == 3) activeRouteWaypoints = route3Waypoints;
+    else if (route == 4) activeRouteWaypoints = route4Waypoints;
+    else if (route == 5) activeRouteWaypoints = route5Waypoints;
     transform.position = activeRouteWaypoints[0].position;
     dead = false;
     health = 1;
@@ -163,7 +163,7 @@ public class AIEnemy : MonoBehaviour {
   }
 
   /*
-    DealDemage(int) is called when a character gets hit by a projectile.
+    DealDamage(int) is called when a character gets hit by a projectile.
     The health is reduced and if it reach 0. The character is declared dead.
   */
   public void DealDamage(int damageValue) {
@@ -221,7 +221,7 @@ public class AIEnemy : MonoBehaviour {
 
   /*
     OnCollisionEnter() is responsible for the character getting hit by a projectile.
-    Damage(int) is trigerred and its health decreesed. A particle is spawned to show a hit.
+    DealDamage(int) is trigerred and its health decreesed. A particle is spawned to show a hit.
   */
   void OnCollisionEnter(Collision collision) {
     if(collision.collider.tag == "Arrow") {

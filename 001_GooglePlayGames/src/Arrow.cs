@@ -226,8 +226,7 @@ public class Arrow : MonoBehaviour {
         if(!hittedWater)
             audio1.PlayOneShot(audioClips[1], .75f);
         hittedWater = false;
-        float timeToWait = .5f;
-        yield return new WaitForSeconds(timeToWait);
+        yield return new WaitForSeconds(.5f);
         trail.time = 0;
         rb.useGravity = false;
         rb.Sleep();

@@ -34,8 +34,8 @@ public class CameraRoute : MonoBehaviour {
 	{
 		index = 0;
 		tr.position = waypoints[index].position;
-		Vector3 wantedRotation = waypoints[index+1].position - tr.position;
-		tr.rotation = Quaternion.LookRotation(wantedRotation);
+		Vector3 wantedDirection = waypoints[index+1].position - tr.position;
+		tr.rotation = Quaternion.LookRotation(wantedDirection);
 
 		StartCoroutine(FlyOverIsland());
 	}
@@ -73,8 +73,8 @@ public class CameraRoute : MonoBehaviour {
 				index = 0;
 
 			tr.position = waypoints[index].position;
-			Vector3 wantedRotation = waypoints[index+1].position - tr.position;
-			tr.rotation = Quaternion.LookRotation(wantedRotation);
+			Vector3 wantedDirection = waypoints[index+1].position - tr.position;
+			tr.rotation = Quaternion.LookRotation(wantedDirection);
 
 			screenFader.FadeOut (0.5f);
 

@@ -22,11 +22,11 @@ public class DeadParticleSpawner : MonoBehaviour {
   }
 
   /*
-    SpawnDeafParticle(Vector3) each particles current playing status is checked and if not playing,
+    SpawnDeadParticle(Vector3) each particles current playing status is checked and if not playing,
     the next particle is played.
   */
   public void SpawnDeadParticle(Vector3 position) {
-    Vector3 spokesPosition = Vector3.zero;
+    Vector3 spawnPosition = Vector3.zero;
     Quaternion rotation = Quaternion.identity;
     RaycastHit hit;
     // The ray starts 1 unit above the enemy and reaches 2 units down, so it finds Terrain within 1
@@ -34,14 +34,14 @@ public class DeadParticleSpawner : MonoBehaviour {
     if(Physics.Raycast(new Vector3(position.x, position.y+1, position.z), Vector3.down, out hit, 2, 1 << LayerMask.NameToLayer("Terrain"))) {
       // The small lift keeps the effect from clipping into the ground. If nothing is hit, the
       // effect plays at the world origin.
-      spokesPosition = new Vector3(hit.point.x, hit.point.y + 0.025f, hit.point.z);
+      spawnPosition = new Vector3(hit.point.x, hit.point.y + 0.025f, hit.point.z);
       rotation = Quaternion.LookRotation(hit.normal);
     }
-    Debug.DrawRay(spokesPosition, hit.normal, Color.red, 10f);
+    Debug.DrawRay(spawnPosition, hit.normal, Color.red, 10f);
     // When every emitter is already playing, no effect is shown.
     foreach(ParticleSystem p in deadParticles) {
       if(!p.isPlaying) {
-        p.transform.position = spokesPosition;
+        p.transform.position = spawnPosition;
         p.transform.rotation = rotation;
         p.Stop();
         p.Play();

@@ -703,7 +703,7 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	public void BuyItem(int i)
 	{
-		bool everythingsFine = false;
+		bool purchased = false;
 		int gold = ZPlayerPrefs.GetInt("Gold");
 
 		if (i == 1)
@@ -713,7 +713,7 @@ public class GameController : MonoBehaviour
 				gold = gold - 10000;
 				item1++;
 				ZPlayerPrefs.SetInt("Item1", item1);
-				everythingsFine = true;
+				purchased = true;
 			}
 		}
 		else if (i == 2)
@@ -723,7 +723,7 @@ public class GameController : MonoBehaviour
 				gold = gold - 10000;
 				item2++;
 				ZPlayerPrefs.SetInt("Item2", item2);
-				everythingsFine = true;
+				purchased = true;
 			}
 		}
 		else if (i == 3)
@@ -733,11 +733,11 @@ public class GameController : MonoBehaviour
 				gold = gold - 10000;
 				item3++;
 				ZPlayerPrefs.SetInt("Item3", item3);
-				everythingsFine = true;
+				purchased = true;
 			}
 		}
 
-		if (everythingsFine)
+		if (purchased)
 		{
 			audioEngine.PlaySound(0,1f);
 			ZPlayerPrefs.SetInt("Gold", gold);
@@ -947,7 +947,7 @@ public class GameController : MonoBehaviour
 		levelFailedWrapper.gameObject.SetActive(true);
 		levelCompleteUI.SetActive(true);
 		StartCoroutine(ScoreAnim(0));
-		StartCoroutine(ResetPlayerPosition());
+		StartCoroutine(ResetPlayerRotation());
 
 		float t = 0f;
 		float duration = 1f;
@@ -965,7 +965,7 @@ public class GameController : MonoBehaviour
 			yield return null;
 			t = t + Time.deltaTime;
 		}
-		levelFailedWrapper.localScale = new Vector3(1f,1f,1f);
+		levelFailedWrapper.localScale = Vector3.one;
 	}
 
 	/// <summary>
@@ -1053,8 +1053,7 @@ public class GameController : MonoBehaviour
 		// This relies on level keys looking like "Level N". Creating the next key with 0 stars is
 		// what unlocks it, because a level counts as unlocked when its key exists. After "Level
 		// 10" this writes "Level 11", which the 1 to 10 star loops never read.
-		string nextLevelString = activeLevelString.Replace("Level ", string.Empty);
-		int nextLevel = int.Parse(nextLevelString);
+		int nextLevel = int.Parse(activeLevelString.Replace("Level ", string.Empty));
 		nextLevel++;
 
 		if (!ZPlayerPrefs.HasKey("Level "+nextLevel.ToString()))
@@ -1064,10 +1063,10 @@ public class GameController : MonoBehaviour
 		ZPlayerPrefs.Save();
 
 		levelCompleteWrapper.gameObject.SetActive(true);
-		levelCompleteWrapper.localScale = new Vector3(0f,0f,0f);
+		levelCompleteWrapper.localScale = Vector3.zero;
 		levelCompleteUI.SetActive(true);
 		StartCoroutine(ScoreAnim(stars));
-		StartCoroutine(ResetPlayerPosition());
+		StartCoroutine(ResetPlayerRotation());
 
 		float t = 0f;
 		float duration = 1f;
@@ -1086,7 +1085,7 @@ public class GameController : MonoBehaviour
 			t = t + Time.deltaTime;
 		}
 
-		levelCompleteWrapper.localScale = new Vector3(1f,1f,1f);
+		levelCompleteWrapper.localScale = Vector3.one;
 	}
 
 	/// <summary>
@@ -1201,7 +1200,7 @@ public class GameController : MonoBehaviour
 	/// Mouse look is switched off and the player turns back toward the start rotation. The loop
 	/// ends once the player is within 1 degree of it.
 	/// </summary>
-	IEnumerator ResetPlayerPosition()
+	IEnumerator ResetPlayerRotation()
 	{
 		GameObject activeLevel = tr.FindChild(activeLevelString).gameObject;
 		Quaternion wantedRotation = activeLevel.transform.FindChild("Start").rotation;
@@ -1266,7 +1265,7 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	public void UseItem(int i)
 	{
-		bool onceMore = false;
+		bool itemUsed = false;
 
 		if (i == 1)
 		{
@@ -1281,7 +1280,7 @@ public class GameController : MonoBehaviour
 				StopCoroutine("Item2Anim");
 				StopCoroutine("Item3Anim");
 				StartCoroutine("Item1Anim");
-				onceMore = true;
+				itemUsed = true;
 			}
 		}
 		else if (i == 2)
@@ -1302,7 +1301,7 @@ public class GameController : MonoBehaviour
 				StopCoroutine("Item2Anim");
 				StopCoroutine("Item3Anim");
 				StartCoroutine("Item2Anim");
-				onceMore = true;
+				itemUsed = true;
 			}
 		}
 		else if (i == 3)
@@ -1318,11 +1317,11 @@ public class GameController : MonoBehaviour
 				StopCoroutine("Item2Anim");
 				StopCoroutine("Item3Anim");
 				StartCoroutine("Item3Anim");
-				onceMore = true;
+				itemUsed = true;
 			}
 		}
 
-		if (onceMore)
+		if (itemUsed)
 		{
 			audioEngine.PlaySound(0,1f);
 			ZPlayerPrefs.Save();
@@ -1400,7 +1399,7 @@ public class GameController : MonoBehaviour
 
 		// This also clears the red warning colour. GameTimer sets red again on its next frame once
 		// under 11 s.
-		timeText.color = new Color(1f,1f,1f);
+		timeText.color = Color.white;
 	}
 
 	IEnumerator Item2Anim()

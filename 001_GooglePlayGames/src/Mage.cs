@@ -23,12 +23,12 @@ public class Mage : AIEnemy {
     GetComponent<Rigidbody>().useGravity = false;
     // Like the base Awake, this picks one of routes 1 to 5, and that route needs at least one
     // waypoint.
-    int direction = Random.Range(1, 6);
-    if (direction == 1) activeRouteWaypoints = route1Waypoints;
-    else if (direction == 2) activeRouteWaypoints = route2Waypoints;
-    else if (direction == 3) activeRouteWaypoints = route3Waypoints;
-    else if (direction == 4) activeRouteWaypoints = route4Waypoints;
-    else if (direction == 5) activeRouteWaypoints = route5Waypoints;
+    int route = Random.Range(1, 6);
+    if (route == 1) activeRouteWaypoints = route1Waypoints;
+    else if (route == 2) activeRouteWaypoints = route2Waypoints;
+    else if (route == 3) activeRouteWaypoints = route3Waypoints;
+    else if (route == 4) activeRouteWaypoints = route4Waypoints;
+    else if (route == 5) activeRouteWaypoints = route5Waypoints;
     transform.position = activeRouteWaypoints[0].position;
   }
 }

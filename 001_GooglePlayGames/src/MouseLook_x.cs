@@ -68,16 +68,16 @@ public class MouseLook_x : MonoBehaviour
     {
         if (axes == RotationAxes.MouseXAndY)
         {
-            float _x = CrossPlatformInputManager.GetAxis("Vertical");
-            float _y = CrossPlatformInputManager.GetAxis("Horizontal");
+            float vertical = CrossPlatformInputManager.GetAxis("Vertical");
+            float horizontal = CrossPlatformInputManager.GetAxis("Horizontal");
             // Eased stick magnitude: the summed deflection of the two axes is clamped to 0..1 and
             // mapped through 1 - cos(t·π/2). A half push gives about 0.29, a full push gives 1,
             // which makes small moves finer.
-            float _a = GetEaseInCubic(Mathf.Clamp(Mathf.Abs(_x) + Mathf.Abs(_y), 0f, 1f), 0f, 1f, 1);
+            float eased = GetEaseInSine(Mathf.Clamp(Mathf.Abs(vertical) + Mathf.Abs(horizontal), 0f, 1f), 0f, 1f, 1);
 
             // The vertical axis drives pitch, and this pitch uses inaccuracyX; yaw uses
             // inaccuracyY, so the names are crossed relative to the axes they affect.
-            newRotationY += _x * _a * sensitivityY * sens + inaccuracyX * 0.1f;
+            newRotationY += vertical * eased * sensitivityY * sens + inaccuracyX * 0.1f;
             if (newRotationY > maximumY)
                 newRotationY = maximumY;
             if (newRotationY < minimumY)
@@ -89,7 +89,7 @@ public class MouseLook_x : MonoBehaviour
             rotationY = Mathf.Lerp(rotationY, newRotationY, Time.deltaTime * damp);
             rotationY = Mathf.Clamp(rotationY, minimumY, maximumY);
 
-            newRotationX += _y * _a * sensitivityX * sens + inaccuracyY * 0.1f;
+            newRotationX += horizontal * eased * sensitivityX * sens + inaccuracyY * 0.1f;
 
             if (newRotationX > maximumX)
                 newRotationX = maximumX;
@@ -207,7 +207,7 @@ public class MouseLook_x : MonoBehaviour
         damp = 15;
     }
 
-    private float GetEaseInCubic(float t, float b, float c, float d)
+    private float GetEaseInSine(float t, float b, float c, float d)
     {
         return -c * Mathf.Cos(t / d * (Mathf.PI / 2)) + c + b;
     }

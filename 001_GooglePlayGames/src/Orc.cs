@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /*
-  Ork.cs script which is a spacialized type of AIEnemy.
+  Orc.cs script which is a spacialized type of AIEnemy.
   The programm takes different attribute values of prefabs and is responsible for their movement and acts in case the player deals damage.
 */
 public class Orc : AIEnemy {
@@ -20,12 +20,12 @@ public class Orc : AIEnemy {
 
     GetComponent<Rigidbody>().freezeRotation = true;
     GetComponent<Rigidbody>().useGravity = false;
-    int direction = Random.Range(1, 6);
-    if (direction == 1) activeRouteWaypoints = route1Waypoints;
-    else if (direction == 2) activeRouteWaypoints = route2Waypoints;
-    else if (direction == 3) activeRouteWaypoints = route3Waypoints;
-    else if (direction == 4) activeRouteWaypoints = route4Waypoints;
-    else if (direction == 5) activeRouteWaypoints = route5Waypoints;
+    int route = Random.Range(1, 6);
+    if (route == 1) activeRouteWaypoints = route1Waypoints;
+    else if (route == 2) activeRouteWaypoints = route2Waypoints;
+    else if (route == 3) activeRouteWaypoints = route3Waypoints;
+    else if (route == 4) activeRouteWaypoints = route4Waypoints;
+    else if (route == 5) activeRouteWaypoints = route5Waypoints;
     transform.position = activeRouteWaypoints[0].position;
   }
 
@@ -34,12 +34,12 @@ public class Orc : AIEnemy {
     New waypoints are randomly set and the controlling variables are reset for reuse of the prefab.
   */
   public override void StartNewJourney() {
-    int direction = Random.Range(1, 6);
-    if (direction == 1) activeRouteWaypoints = route1Waypoints;
-    else if (direction == 2) activeRouteWaypoints = route2Waypoints;
-    else if (direction == 3) activeRouteWaypoints = route3Waypoints;
-    else if (direction == 4) activeRouteWaypoints = route4Waypoints;
-    else if (direction == 5) activeRouteWaypoints = route5Waypoints;
+    int route = Random.Range(1, 6);
+    if (route == 1) activeRouteWaypoints = route1Waypoints;
+    else if (route == 2) activeRouteWaypoints = route2Waypoints;
+    else if (route == 3) activeRouteWaypoints = route3Waypoints;
+    else if (route == 4) activeRouteWaypoints = route4Waypoints;
+    else if (route == 5) activeRouteWaypoints = route5Waypoints;
     transform.position = activeRouteWaypoints[0].position;
     dead = false;
     // Orcs respawn with 2 health, so they take two arrows, but they start their first life with

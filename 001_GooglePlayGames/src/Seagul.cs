@@ -50,8 +50,7 @@ public class Seagul : MonoBehaviour
     IEnumerator ChangeAnimation()
     {
         anim.CrossFade("Flying");
-        float random = Random.Range(3f, 15f);
-        yield return new WaitForSeconds(random);
+        yield return new WaitForSeconds(Random.Range(3f, 15f));
         anim.CrossFade("Idle");
     }
 

@@ -22,12 +22,12 @@ public class Skeleton : AIEnemy {
     GetComponent<Rigidbody>().freezeRotation = true;
     GetComponent<Rigidbody>().useGravity = false;
     // This picks route 1 to 5; the chosen array must hold a waypoint at index 0.
-    int direction = Random.Range(1, 6);
-    if (direction == 1) activeRouteWaypoints = route1Waypoints;
-    else if (direction == 2) activeRouteWaypoints = route2Waypoints;
-    else if (direction == 3) activeRouteWaypoints = route3Waypoints;
-    else if (direction == 4) activeRouteWaypoints = route4Waypoints;
-    else if (direction == 5) activeRouteWaypoints = route5Waypoints;
+    int route = Random.Range(1, 6);
+    if (route == 1) activeRouteWaypoints = route1Waypoints;
+    else if (route == 2) activeRouteWaypoints = route2Waypoints;
+    else if (route == 3) activeRouteWaypoints = route3Waypoints;
+    else if (route == 4) activeRouteWaypoints = route4Waypoints;
+    else if (route == 5) activeRouteWaypoints = route5Waypoints;
     transform.position = activeRouteWaypoints[0].position;
   }
 }

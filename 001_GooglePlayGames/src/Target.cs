@@ -67,9 +67,9 @@ public class Target : MonoBehaviour {
 			// (0.3, 0.3) is 0.42 from centre and doubles; (0.4, 0.4) is 0.57 and does not.
 			float x = transform.InverseTransformPoint(collision.contacts[0].point).x;
 			float y = transform.InverseTransformPoint(collision.contacts[0].point).y;
-			float sqrDist = Mathf.Sqrt(x*x+y*y);
+			float dist = Mathf.Sqrt(x*x+y*y);
 
-			if(sqrDist < 0.5f)
+			if(dist < 0.5f)
 				doubleScore = true;
 
 			StartCoroutine (ShowScore(doubleScore));

@@ -9,7 +9,7 @@ public class TargetTrigger : MonoBehaviour {
 	public Transform tr;
 
 	private float startRotX;
-	private bool anim;
+	private bool animating;
 
 	void Awake () {
 	
@@ -18,7 +18,7 @@ public class TargetTrigger : MonoBehaviour {
 
 	void OnEnable () {
 	
-		anim = false;
+		animating = false;
 		tr.rotation = Quaternion.Euler(startRotX, tr.rotation.eulerAngles.y, tr.rotation.eulerAngles.z);
 	}
 
@@ -33,13 +33,13 @@ public class TargetTrigger : MonoBehaviour {
 
 		if(collision.collider.tag=="Arrow")
 		{
-			// Every arrow hit forwards Trigger, even mid-animation; anim only keeps the tilt
+			// Every arrow hit forwards Trigger, even mid-animation; animating only keeps the tilt
 			// animation from restarting.
 			triggerTarget.Trigger();
 
-			if(!anim)
+			if(!animating)
 			{
-				anim = true;
+				animating = true;
 				StartCoroutine(HitAnim());
 			}
 		}
@@ -73,6 +73,6 @@ public class TargetTrigger : MonoBehaviour {
 
 		tr.rotation = Quaternion.Euler(startRotX, tr.rotation.eulerAngles.y, tr.rotation.eulerAngles.z);
 
-		anim = false;
+		animating = false;
 	}
 }
