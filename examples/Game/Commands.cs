@@ -253,7 +253,7 @@ namespace GameExample
 				else if (go.name == "Ship" || go.name == "Seagull") parts.Add(go.name + " at " + Vec(go.transform.position));
 			}
 			Console.WriteLine("  world: " + string.Join(", ", parts.ToArray()));
-			// The planes that PlaneCreateController made, by their order; their names are left as they are.
+			// The planes that PlaneCreateController made, numbered in the order found.
 			PlaneController[] found = UnityEngine.Object.FindObjectsOfType<PlaneController>();
 			var planes = new StringBuilder();
 			for (int i = 0; i < found.Length; i++)

@@ -500,14 +500,14 @@ namespace GameExample
 
 					GameObject lift = Spot("Lift", 0f, 14f);
 					t = AddTarget(lift, 500);
-					TargetMover legs = lift.AddComponent<TargetMover>();
-					legs.points = new[] { Point("Lift Point 1", lift.transform.position), Point("Lift Point 2", lift.transform.position + new Vector3(0f, 4f, 0f)) };
-					legs.moveSpeed = 2f;
-					legs.delayTime = 2f;
-					legs.hasTrigger = true;
-					legs.freezeParticle = Particles("Freeze", lift.transform);
-					legs.target = t;
-					Plate("Trigger Plate", -30f, 10f, legs);
+					TargetMover liftMover = lift.AddComponent<TargetMover>();
+					liftMover.points = new[] { Point("Lift Point 1", lift.transform.position), Point("Lift Point 2", lift.transform.position + new Vector3(0f, 4f, 0f)) };
+					liftMover.moveSpeed = 2f;
+					liftMover.delayTime = 2f;
+					liftMover.hasTrigger = true;
+					liftMover.freezeParticle = Particles("Freeze", lift.transform);
+					liftMover.target = t;
+					Plate("Trigger Plate", -30f, 10f, liftMover);
 					Plain("Target", 0f, 18f, 500);
 					break;
 				}

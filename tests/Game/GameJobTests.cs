@@ -1,4 +1,4 @@
-// One test per game job (G1-G21), played through the scene examples/Game builds and its host commands.
+// One test per feature of the game, played through the scene examples/Game builds and its host commands.
 using System.IO;
 using System.Linq;
 using GameExample;
@@ -13,7 +13,7 @@ namespace Tests.Game
 	public class GameJobTests
 	{
 		[Fact]
-		public void G1_BootLoadsGameSeedsTheProfileIsRefusedSignInAndFadesTheTitle()
+		public void BootLoadsGameSeedsTheProfileIsRefusedSignInAndFadesTheTitle()
 		{
 			string boot = NewPlayer();
 			Assert.True(boot.IndexOf("loading bar 40%") < boot.IndexOf("loading bar 100%") && boot.IndexOf("loading bar 100%") < boot.IndexOf("scene Game loaded"));
@@ -27,7 +27,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G2_StartGameOpensLevelSelectAndExitGoesBackToTheStartMenu()
+		public void StartGameOpensLevelSelectAndExitGoesBackToTheStartMenu()
 		{
 			NewPlayer();
 			Do("click GameController StartGame", "wait 0.3");
@@ -43,7 +43,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G3_BrowsingLevelsWrapsAndShowsLockOrStarsWhileTheCameraEasesThere()
+		public void BrowsingLevelsWrapsAndShowsLockOrStarsWhileTheCameraEasesThere()
 		{
 			NewPlayer("Level 1=2");
 			Do("click GameController StartGame", "wait 1.2");
@@ -59,7 +59,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G4_TappingTheSelectedUnlockedIconStartsItsLevel()
+		public void TappingTheSelectedUnlockedIconStartsItsLevel()
 		{
 			NewPlayer();
 			Do("click GameController StartGame", "wait 1.2", "tap 40 40", "wait 0.5");
@@ -74,7 +74,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G5_TheClockCountsDownTurnsRedAndTimeUpPaysTheScoreOnTheFailedScreen()
+		public void TheClockCountsDownTurnsRedAndTimeUpPaysTheScoreOnTheFailedScreen()
 		{
 			NewPlayer();
 			StartLevel(1);
@@ -88,7 +88,7 @@ namespace Tests.Game
 			Do("wait 5");
 			Assert.True(Shown("Failed") && !Shown("Complete") && !Shown("Level UI"));
 			Assert.Equal(new[] { "LEVEL 1", "2000" }, new[] { Text("Failed Header"), Text("Failed Score") });
-			// Mended: the failed wrapper's own scale is reset after its pop.
+			// The failed wrapper's own scale is reset after its pop.
 			Assert.Equal(Vector3.one, Gc.levelFailedWrapper.localScale);
 			Assert.Equal(2000, Pref("Gold"));
 			Assert.Equal(0, Pref("Level 1"));
@@ -96,7 +96,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G6_AFullDrawShootsFromTheRingTheArrowCameraFollowsAndWaterSplashes()
+		public void AFullDrawShootsFromTheRingTheArrowCameraFollowsAndWaterSplashes()
 		{
 			NewPlayer();
 			StartLevel(1);
@@ -121,7 +121,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G7_TheTouchJoystickTurnsAndTiltsTheAimOnlyInALevel()
+		public void TheTouchJoystickTurnsAndTiltsTheAimOnlyInALevel()
 		{
 			NewPlayer();
 			StartLevel(1);
@@ -138,13 +138,13 @@ namespace Tests.Game
 			Assert.InRange(Yaw, -0.1f, 0.1f);
 			Turn(0, 100);
 			Assert.InRange(Gc.player.eulerAngles.x, 344.9f, 345.1f);
-			// Mended: leaving a level mid-drag drops the stick's axes with the level's UI.
+			// Leaving a level mid-drag drops the stick's axes with the level's UI.
 			Do("touch 640 360", "move 740 360", "click GameController QuitLevel", "wait 1");
 			Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Horizontal"));
 		}
 
 		[Fact]
-		public void G8_HittingEveryTargetCompletesTheLevelWithStarsBonusGoldAndTheNextLevelUnlocked()
+		public void HittingEveryTargetCompletesTheLevelWithStarsBonusGoldAndTheNextLevelUnlocked()
 		{
 			NewPlayer();
 			StartLevel(1);
@@ -172,7 +172,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G9_EachTargetKindMovesAsItsScriptSays()
+		public void EachTargetKindMovesAsItsScriptSays()
 		{
 			NewPlayer("Level 2=0", "Level 3=0", "Level 4=0", "Level 5=0", "Level 6=0", "Level 7=0", "Level 8=0", "Level 9=0");
 			// Level 1: a plate (TargetTrigger) tips back when hit; it sets off the BoomCannon, a plain TargetBase.
@@ -223,7 +223,7 @@ namespace Tests.Game
 		static void Next(int level) { Do("click GameController QuitLevel", "wait 1"); StartLevel(level); }
 
 		[Fact]
-		public void G10_EnemiesWalkTheirRouteAttackAtItsEndDieFromAnArrowAndRespawn()
+		public void EnemiesWalkTheirRouteAttackAtItsEndDieFromAnArrowAndRespawn()
 		{
 			NewPlayer("Level 10=0");
 			StartLevel(10);
@@ -246,7 +246,7 @@ namespace Tests.Game
 		static int Count(string s, string part) { return s.Split(part).Length - 1; }
 
 		[Fact]
-		public void G11_PauseStopsTheClockContinueResumesRestartResetsTheTargetsAndQuitLeaves()
+		public void PauseStopsTheClockContinueResumesRestartResetsTheTargetsAndQuitLeaves()
 		{
 			NewPlayer();
 			StartLevel(1);
@@ -266,7 +266,7 @@ namespace Tests.Game
 			Assert.DoesNotContain(": hit", Do("show"));
 			Shoot(); Shoot(); Shoot();
 			Assert.Equal(GS.LEVELCOMPLETE, State);
-			// Mended: a restart from the complete screen puts its wrapper and stars away.
+			// A restart from the complete screen puts its wrapper and stars away.
 			Do("wait 5", "click GameController RestartLevel", "wait 1.5");
 			Assert.False(Gc.levelCompleteWrapper.gameObject.activeSelf || Gc.levelCompleteStar1.gameObject.activeSelf);
 			Do("click GameController PauseGame", "click GameController QuitLevel", "wait 1");
@@ -275,7 +275,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G12_CompletingLevel10LeadsToTheCreditsAndBackToTheStartMenu()
+		public void CompletingLevel10LeadsToTheCreditsAndBackToTheStartMenu()
 		{
 			NewPlayer("Level 10=0");
 			StartLevel(10);
@@ -283,7 +283,7 @@ namespace Tests.Game
 			Turn(100);
 			Shoot();
 			Assert.Equal(GS.LEVELCOMPLETE, State);
-			// A sixth waypoint leaves the last start point without a heading point: the route starts over there (mended).
+			// A sixth waypoint leaves the last start point without a heading point: the route starts over there.
 			new GameObject("Credits Waypoint 6").transform.parent = Obj("Credits Route").transform;
 			Do("wait 5", "click GameController BackToLevelSelection", "wait 1");
 			Assert.Equal(GS.CREDITS, State);
@@ -301,7 +301,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G13_TheShopSellsEachItemFor10000GoldWithAGreenFlash()
+		public void TheShopSellsEachItemFor10000GoldWithAGreenFlash()
 		{
 			NewPlayer("Gold=30000");
 			Do("click GameController StartGame", "wait 1.2", "click GameController GotoTheShop", "wait 1");
@@ -323,13 +323,13 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G14_ItemsAddTimeFreezeAFreshLevelsTargetsAndArmAVolley()
+		public void ItemsAddTimeFreezeAFreshLevelsTargetsAndArmAVolley()
 		{
 			NewPlayer("Level 2=0", "Item1=1", "Item2=1", "Item3=1");
 			StartLevel(2);
 			Do("click GameController UseItem 1");
 			Assert.InRange(Clock, 128, 129);
-			// Mended: the targets of a level just started are found, so item 2 freezes the patrolling mover.
+			// The targets of a level just started are found, so item 2 freezes the patrolling mover.
 			Do("click GameController UseItem 2");
 			Vector3 mover = At("Mover");
 			Assert.True(Obj("Mover").transform.Find("Freeze").GetComponent<ParticleSystem>().isPlaying);
@@ -342,7 +342,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G15_SettingsAndHowToPlayPanelsAndAHigherSensitivityTurnsTheAimFaster()
+		public void SettingsAndHowToPlayPanelsAndAHigherSensitivityTurnsTheAimFaster()
 		{
 			NewPlayer();
 			Do("click GameController OpenSettings");
@@ -359,7 +359,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G16_SoundsMusicTracksAndMuting()
+		public void SoundsMusicTracksAndMuting()
 		{
 			NewPlayer();
 			float volume;
@@ -383,13 +383,13 @@ namespace Tests.Game
 			Do("wait 1.5");
 			Assert.Equal("Menu Music", Music);
 			Assert.True(SceneBuilder.Audio.musicSource.isPlaying && SceneBuilder.Audio.audioMixer.GetFloat("musicVolume", out volume) && volume == -3f);
-			// Mended: muting during a track's fade stops the fade, so the music stays off.
+			// Muting during a track's fade stops the fade, so the music stays off.
 			Do("click GameController ExitLevelSelectScreen", "wait 1.2", "click GameController StartGame", "wait 0.3", "click AudioEngine MuteMusic", "wait 1.5");
 			Assert.True(SceneBuilder.Audio.audioMixer.GetFloat("musicVolume", out volume) && volume == -80f);
 		}
 
 		[Fact]
-		public void G17_TenHensReportAnAchievementTheLeaderboardRetriesSignInAndSetBonusScores()
+		public void TenHensReportAnAchievementTheLeaderboardRetriesSignInAndSetBonusScores()
 		{
 			NewPlayer();
 			StartLevel(1);
@@ -407,7 +407,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G18_RateAndMoreGamesOpenTheStorePages()
+		public void RateAndMoreGamesOpenTheStorePages()
 		{
 			NewPlayer();
 			Assert.Contains("[url] opened market://details?id=com.examplestudio.bowisland", Do("click GameController RateGame"));
@@ -415,7 +415,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G19_TheWorldMovesAroundTheMenus()
+		public void TheWorldMovesAroundTheMenus()
 		{
 			NewPlayer();
 			GameObject ship = Obj("Ship"), gull = Obj("Seagull"), mill = Obj("Windmill"), foam = Obj("Foam");
@@ -438,7 +438,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G20_AtlasPlanesGetTheirEntrysUvRectAndFileNamesTakeTheNextFreeNumber()
+		public void AtlasPlanesGetTheirEntrysUvRectAndFileNamesTakeTheNextFreeNumber()
 		{
 			NewPlayer();
 			string world = Do("wait 2.5", "show");
@@ -456,7 +456,7 @@ namespace Tests.Game
 		}
 
 		[Fact]
-		public void G21_ProgressIsSavedAndFoundByTheNextRun()
+		public void ProgressIsSavedAndFoundByTheNextRun()
 		{
 			NewPlayer();
 			ClearLevel1();

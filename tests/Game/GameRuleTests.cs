@@ -1,4 +1,4 @@
-// The rules the game jobs rest on, and the faults mended in the first commit's game scripts, played as in GameJobTests.
+// The rules the game's features rest on, and checks that faults once in the game scripts stay fixed, played as in GameJobTests.
 using System.Linq;
 using GameExample;
 using UnityEngine;
@@ -124,7 +124,7 @@ namespace Tests.Game
 			Assert.Contains("[play games] achievement ACHIEVEMENT_1_ID refused", Leave());
 		}
 
-		// ---- the mended faults ----
+		// ---- faults that must stay fixed ----
 
 		[Fact]
 		public void CheckAchievementsStoresTheHensCount()

@@ -1,4 +1,4 @@
-// The library's jobs (L1-L10) through MMGenerator's public calls, then the rules they rest on.
+// The library's features through MMGenerator's public calls, then the rules they rest on.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -23,10 +23,10 @@ namespace Tests.Library
 			LightmapSettings.lightmaps = new LightmapData[0];
 		}
 
-		// ---------------------------------------------------------------- L1 MaterializeMesh, Original
+		// ---------------------------------------------------------------- MaterializeMesh, Original
 
 		[Fact]
-		public void L1_Original_BakesTintTimesTheTexelsUnderTheUVs()
+		public void Original_BakesTintTimesTheTexelsUnderTheUVs()
 		{
 			Mesh source = Quad(0.25f, 0.75f);
 			Texture2D texture = Tex(2, 2, Color.white, new Color(0, 0, 1, 1), new Color(0, 1, 0, 1), new Color(0.6f, 0.6f, 0.6f, 1));
@@ -43,7 +43,7 @@ namespace Tests.Library
 		}
 
 		[Fact]
-		public void L1_NothingToBake_GivesDefaultColour_LinearInLinearSpace()
+		public void NothingToBake_GivesDefaultColour_LinearInLinearSpace()
 		{
 			Color colour = new Color(0.2f, 0.6f, 0.9f, 0.5f);
 			MMData_SurfaceInfo surface = new MMData_SurfaceInfo { defaultColor = colour };
@@ -97,10 +97,10 @@ namespace Tests.Library
 			Near(a, BakeBlend(Blend.Multiply, alpha).a);
 		}
 
-		// ---------------------------------------------------------------- L2 MaterializeMesh, Flat
+		// ---------------------------------------------------------------- MaterializeMesh, Flat
 
 		[Fact]
-		public void L2_Flat_SplitsVerticesPerFace_OneColourPerSubMesh()
+		public void Flat_SplitsVerticesPerFace_OneColourPerSubMesh()
 		{
 			MMData_SurfaceInfo flat = new MMData_SurfaceInfo { surfaceType = MMData_SurfaceInfo.SURFACE_TYPE.Flat, forceOneSubMaterial = false };
 			Mesh mesh = Bake(Obj(Panel(), Mat(Color.red), Mat(new Color(0, 0, 1, 1))), flat, Tx());
@@ -146,7 +146,7 @@ namespace Tests.Library
 			}
 		}
 
-		// ---------------------------------------------------------------- L3 Ambient occlusion
+		// ---------------------------------------------------------------- Ambient occlusion
 
 		static Color[] BakeCorner(float gap, MMData_AmbientOcclusion ao)
 		{
@@ -154,7 +154,7 @@ namespace Tests.Library
 		}
 
 		[Fact]
-		public void L3_AmbientOcclusion_CornerVertexDarkerThanOpenOne()
+		public void AmbientOcclusion_CornerVertexDarkerThanOpenOne()
 		{
 			Color[] c = BakeCorner(0.25f, Ao(30));
 
@@ -227,7 +227,7 @@ namespace Tests.Library
 			Assert.All(Bake(Obj(Quad(), Mat(Color.white)), Ao(10)).colors, c => Near(Color.white, c, 1e-4f));
 		}
 
-		// ---------------------------------------------------------------- L4 Indirect lighting and lightmap
+		// ---------------------------------------------------------------- Indirect lighting and lightmap
 
 		static Cubemap Cube()
 		{
@@ -241,7 +241,7 @@ namespace Tests.Library
 		[InlineData(MMData_IndirectLighting.SOLVER.SolidColor, 0.2f, 0.4f, 0.6f)]
 		[InlineData(MMData_IndirectLighting.SOLVER.CubeMap, 0.4f, 0.2f, 0.6f)]
 		[InlineData(MMData_IndirectLighting.SOLVER.SceneSkybox, 0.3f, 0.3f, 0.1f)]
-		public void L4_IndirectLighting_Solvers(MMData_IndirectLighting.SOLVER solver, float r, float g, float b)
+		public void IndirectLighting_Solvers(MMData_IndirectLighting.SOLVER solver, float r, float g, float b)
 		{
 			RenderSettings.ambientLight = new Color(0.3f, 0.3f, 0.1f, 1);
 			MMData_IndirectLighting il = new MMData_IndirectLighting { isEnabled = true, solver = solver, skyColor = new Color(0.2f, 0.4f, 0.6f, 1), cubeMap = Cube() };
@@ -266,7 +266,7 @@ namespace Tests.Library
 		}
 
 		[Fact]
-		public void L4_Lightmap_DecodedThroughLightmapScaleOffset()
+		public void Lightmap_DecodedThroughLightmapScaleOffset()
 		{
 			Texture2D lightmap = Tex(2, 1, Color.clear, new Color(0.5f, 0.25f, 0.125f, 0.5f));
 			lightmap.wrapMode = TextureWrapMode.Clamp;
@@ -279,13 +279,13 @@ namespace Tests.Library
 			Assert.All(Bake(renderer, data).colors, c => Near(new Color(1, 0.5f, 0.25f, 1), c, 0.03f));
 		}
 
-		// ---------------------------------------------------------------- L5 Displace
+		// ---------------------------------------------------------------- Displace
 
 		[Theory]
 		[InlineData(MMData_MeshDisplace.SAVE_TYPE.DisplaceVertex, 0, 1f, 1f, 1f, 1f)]
 		[InlineData(MMData_MeshDisplace.SAVE_TYPE.SaveToColor, 0, 1f, 0f, 0.5f, 1f)]
 		[InlineData(MMData_MeshDisplace.SAVE_TYPE.DisplaceVertexAndSaveToColor, 1, 2f, 0.5f, 1f, 0.25f)]
-		public void L5_Displace_MovesVerticesOrSavesToColour(MMData_MeshDisplace.SAVE_TYPE saveType, int channel, float power, float y, float rgb, float a)
+		public void Displace_MovesVerticesOrSavesToColour(MMData_MeshDisplace.SAVE_TYPE saveType, int channel, float power, float y, float rgb, float a)
 		{
 			MMData_MeshDisplace data = new MMData_MeshDisplace { isEnabled = true, textureName = "_MainTex", readFrom = MMData_MeshDisplace.READ_FROM.R,
 				strength = 2, power = power, saveType = saveType, saveChannel = (MMData_MeshDisplace.SAVE_CHANNEL)channel };
@@ -311,7 +311,7 @@ namespace Tests.Library
 			Assert.All(mesh.tangents, t => Near(new Color(h, h, 0, -1), new Color(t.x, t.y, t.z, t.w), 0.01f));
 		}
 
-		// ---------------------------------------------------------------- L6 Optimize and sub-materials
+		// ---------------------------------------------------------------- Optimize and sub-materials
 
 		[Theory]
 		[InlineData("uv")]
@@ -322,7 +322,7 @@ namespace Tests.Library
 		[InlineData("tangents")]
 		[InlineData("colors")]
 		[InlineData("skin")]
-		public void L6_Optimize_DropsOnlyTheChannelItIsTold(string channel)
+		public void Optimize_DropsOnlyTheChannelItIsTold(string channel)
 		{
 			Mesh source = Quad();
 			source.uv2 = source.uv3 = source.uv4 = source.uv;
@@ -339,7 +339,7 @@ namespace Tests.Library
 		}
 
 		[Fact]
-		public void L6_ForceOneSubMaterial_MergesSubMeshes_SharedVertexTakesTheFirstMaterial()
+		public void ForceOneSubMaterial_MergesSubMeshes_SharedVertexTakesTheFirstMaterial()
 		{
 			Mesh merged = Bake(Obj(Panel(), Mat(Color.red), Mat(new Color(0, 0, 1, 1))), Tx());
 			Assert.Equal(1, merged.subMeshCount);
@@ -353,10 +353,10 @@ namespace Tests.Library
 			Assert.Equal(2, kept.subMeshCount);
 		}
 
-		// ---------------------------------------------------------------- L7 Groups
+		// ---------------------------------------------------------------- Groups
 
 		[Fact]
-		public void L7_MaterializeMeshGroup_CombinesChildrenInParentSpace()
+		public void MaterializeMeshGroup_CombinesChildrenInParentSpace()
 		{
 			GameObject parent = new GameObject("Group");
 			parent.transform.position = new Vector3(10, 0, 0);
@@ -381,7 +381,7 @@ namespace Tests.Library
 		}
 
 		[Fact]
-		public void L7_CanBeCombined_ReportsEachRefusal()
+		public void CanBeCombined_ReportsEachRefusal()
 		{
 			Assert.Equal(MMGenerator.COMBINE_INFO.ParentIsNull, MMGenerator.CanBeCombined(null));
 			Assert.Equal(MMGenerator.COMBINE_INFO.NoMeshData, MMGenerator.CanBeCombined(new GameObject("Empty").transform));
@@ -399,10 +399,10 @@ namespace Tests.Library
 			Assert.Equal(MMGenerator.COMBINE_INFO.OK, MMGenerator.CanBeCombined(Obj(Quad()).transform));
 		}
 
-		// ---------------------------------------------------------------- L8 Terrain
+		// ---------------------------------------------------------------- Terrain
 
 		[Fact]
-		public void L8_MaterializeTerrain_8x8VerticesWithHeightsAndSplatColours()
+		public void MaterializeTerrain_8x8VerticesWithHeightsAndSplatColours()
 		{
 			Terrain terrain = Ramp();
 			terrain.transform.position = new Vector3(5, 0, 5);
@@ -417,7 +417,7 @@ namespace Tests.Library
 			Assert.All(mesh.colors, c => Near(new Color(0.75f, 0.25f, 0, 1), c));
 			Assert.All(mesh.tangents, t => Near(new Color(1, 0, 0, -1), new Color(t.x, t.y, t.z, t.w), 1e-3f));
 			Near(5, terrain.transform.position.x, 1e-4f);
-			// Mended: a splat texture without mipmaps, when mipmaps are asked for, is baked from a copy and stays the terrain's.
+			// A splat texture without mipmaps, when mipmaps are asked for, is baked from a copy and stays the terrain's.
 			SplatPrototype[] layers = terrain.terrainData.splatPrototypes;
 			layers[1].texture = new Texture2D(2, 2, TextureFormat.RGBA32, false);
 			terrain.terrainData.splatPrototypes = layers;
@@ -427,7 +427,7 @@ namespace Tests.Library
 		}
 
 		[Fact]
-		public void L8_MaterializeTerrain_WithoutTerrainToMeshIsRefused()
+		public void MaterializeTerrain_WithoutTerrainToMeshIsRefused()
 		{
 			MMGenerator.CONVERTION_INFO[] info;
 			string[] full;
@@ -515,10 +515,10 @@ namespace Tests.Library
 			Assert.All(meshes, m => Assert.All(m.colors, c => Near(new Color(0.5f, 0.5f, 0.5f, 1), c)));
 		}
 
-		// ---------------------------------------------------------------- L9 Terrain extraction
+		// ---------------------------------------------------------------- Terrain extraction
 
 		[Fact]
-		public void L9_ExtractTerrain_SplatmapsTexturesInfoAndNoBasemapWithoutItsShader()
+		public void ExtractTerrain_SplatmapsTexturesInfoAndNoBasemapWithoutItsShader()
 		{
 			Terrain terrain = Ramp();
 			Texture2D splatmap = Assert.Single(MMGenerator.ExtractTerrainSplatmaps(terrain));
@@ -539,10 +539,10 @@ namespace Tests.Library
 			Assert.Equal(0, MMGenerator.ExtractTerrainTexturesInfo(null, out diffuse, out normal, out scale, out offset));
 		}
 
-		// ---------------------------------------------------------------- L10 Checks
+		// ---------------------------------------------------------------- Checks
 
 		[Fact]
-		public void L10_Checks_RefuseWhatCannotBeBaked()
+		public void Checks_RefuseWhatCannotBeBaked()
 		{
 			Mesh mesh;
 			MMGenerator.CONVERTION_INFO[] info;
@@ -565,7 +565,7 @@ namespace Tests.Library
 		}
 
 		[Fact]
-		public void L10_Checks_TurnOffWhatCannotBeBakedAndSayWhy()
+		public void Checks_TurnOffWhatCannotBeBakedAndSayWhy()
 		{
 			Mesh mesh;
 			Assert.Contains(Info.Material_Is_Null, Check(Obj(Quad(), new Material[] { null }), out mesh, Tx()));
@@ -615,7 +615,7 @@ namespace Tests.Library
 		}
 
 		[Fact]
-		public void L10_CorrectNameAndIsTextureReadable()
+		public void CorrectNameAndIsTextureReadable()
 		{
 			Assert.Equal("ab_c-d (1)", MMGenerator.CorrectName("a.b_c-d? (1)/"));
 			Assert.True(MMGenerator.IsTextureReadable(Tex(1, 1, Color.red)));
@@ -627,7 +627,7 @@ namespace Tests.Library
 		}
 
 		[Fact]
-		public void L10_LightmapingData_ReadsAndWritesRendererAndTerrain()
+		public void LightmapingData_ReadsAndWritesRendererAndTerrain()
 		{
 			MeshRenderer renderer = Obj(Quad());
 			renderer.lightmapIndex = 2;

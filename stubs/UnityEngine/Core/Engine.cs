@@ -151,7 +151,7 @@ namespace UnityEngine
 			co.done = true;
 			coroutines.Remove(co);
 			foreach (Coroutine other in coroutines.ToArray())
-				if (other.wait == (object)co && !other.stopped) Step(other);
+				if (other.wait == co && !other.stopped) Step(other);
 		}
 
 		static bool Ready(Coroutine co, bool endOfFrame)

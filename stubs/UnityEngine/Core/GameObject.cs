@@ -49,7 +49,7 @@ namespace UnityEngine
 			{
 				var rt = new RectTransform();
 				rt.m_GameObject = this;
-				m_Transform.MoveTo(rt);
+				m_Transform.ReplaceWith(rt);
 				components[components.IndexOf(m_Transform)] = rt;
 				m_Transform = rt;
 				return rt;

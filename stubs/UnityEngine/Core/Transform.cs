@@ -41,7 +41,7 @@ namespace UnityEngine
 
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-		internal void MoveTo(Transform other)
+		internal void ReplaceWith(Transform other)
 		{
 			other.localPosition = localPosition;
 			other.localRotation = localRotation;

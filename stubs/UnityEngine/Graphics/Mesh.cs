@@ -43,12 +43,12 @@ namespace UnityEngine
 		public BoneWeight[] boneWeights { get { return Copy(m_BoneWeights); } set { m_BoneWeights = Copy(value); } }
 		public Matrix4x4[] bindposes { get { return Copy(m_Bindposes); } set { m_Bindposes = Copy(value); } }
 
-		public Vector2[] uv { get { return GetUV2(0); } set { SetUV2(0, value); } }
-		public Vector2[] uv2 { get { return GetUV2(1); } set { SetUV2(1, value); } }
-		public Vector2[] uv3 { get { return GetUV2(2); } set { SetUV2(2, value); } }
-		public Vector2[] uv4 { get { return GetUV2(3); } set { SetUV2(3, value); } }
+		public Vector2[] uv { get { return GetVector2UVs(0); } set { SetVector2UVs(0, value); } }
+		public Vector2[] uv2 { get { return GetVector2UVs(1); } set { SetVector2UVs(1, value); } }
+		public Vector2[] uv3 { get { return GetVector2UVs(2); } set { SetVector2UVs(2, value); } }
+		public Vector2[] uv4 { get { return GetVector2UVs(3); } set { SetVector2UVs(3, value); } }
 
-		Vector2[] GetUV2(int channel)
+		Vector2[] GetVector2UVs(int channel)
 		{
 			Vector4[] src = m_UVs[channel];
 			Vector2[] result = new Vector2[src.Length];
@@ -56,7 +56,7 @@ namespace UnityEngine
 			return result;
 		}
 
-		void SetUV2(int channel, Vector2[] value)
+		void SetVector2UVs(int channel, Vector2[] value)
 		{
 			Vector4[] dst = new Vector4[value == null ? 0 : value.Length];
 			for (int i = 0; i < dst.Length; i++) dst[i] = new Vector4(value[i].x, value[i].y, 0, 0);

@@ -65,8 +65,7 @@ namespace UnityEngine
 			for (int y = 0; y < heights.GetLength(0); y++)
 				for (int x = 0; x < heights.GetLength(1); x++)
 				{
-					float v = heights[y, x];
-					this.heights[yBase + y, xBase + x] = Mathf.Clamp01(v);
+					this.heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
 				}
 		}
 
