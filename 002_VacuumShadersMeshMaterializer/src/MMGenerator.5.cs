@@ -51,7 +51,7 @@ namespace VacuumShaders.MeshMaterializer
                     callback = null;
 
                     int chunksCount = mmTerrainToMesh.chunkCountHorizontal * mmTerrainToMesh.chunkCountVertical;
-                    if (savedCallback != null) savedCallback("Generating Indirect Lighting [chunk " + _meshIndex + " of " + chunksCount + "] ", (float)_meshIndex / (float)chunksCount);
+                    if (savedCallback != null) savedCallback("Generating Indirect Lighting [chunk " + _meshIndex + " of " + chunksCount + "] ", (float)_meshIndex / chunksCount);
 
                     indirectColors = GenerateIndirectLighting(_orgMesh.vertices, _orgMesh.normals, terrain.transform, mmIndirectLighting);
 

@@ -100,9 +100,9 @@ namespace VacuumShaders.MeshMaterializer
 			
 			if (generateTangent)
 			{
-				Vector4[] tangetn;
-				GenerateTangents(mesh.vertices, mesh.triangles, mesh.normals, mesh.uv, out tangetn);
-				mesh.tangents = tangetn;
+				Vector4[] tangents;
+				GenerateTangents(mesh.vertices, mesh.triangles, mesh.normals, mesh.uv, out tangents);
+				mesh.tangents = tangents;
 			}
 			
 			////////////////////// VERTEX COLOR
@@ -619,7 +619,7 @@ namespace VacuumShaders.MeshMaterializer
 		static void GenerateTerrainAmbientOcclusionTexture_ForChunkGrid(Mesh[] _meshes)
 		{
 			//Temporarily detach the callback and report progress directly
-			ProgressFunction temp = callback;
+			ProgressFunction savedCallback = callback;
 			callback = null;
 			
 			
@@ -635,7 +635,7 @@ namespace VacuumShaders.MeshMaterializer
 			List<Color[]> totalColors = new List<Color[]>();
 			for (int i = 0; i < _meshes.Length; i++)
 			{
-				if (temp != null) temp(string.Concat("Generating Ambient Occlusion [chunk ", i, " of ", _meshes.Length, "] "), (float)i / (float)_meshes.Length);
+				if (savedCallback != null) savedCallback(string.Concat("Generating Ambient Occlusion [chunk ", i, " of ", _meshes.Length, "] "), (float)i / _meshes.Length);
 				totalColors.Add(GenerateMeshAmbientOcclusion(_meshes[i], terrainOriginalTransform, mmAmbientOcclusion));
 			}
 			
@@ -679,7 +679,7 @@ namespace VacuumShaders.MeshMaterializer
 			
 			
 			//Put callback back
-			callback = temp;
+			callback = savedCallback;
 		}
 		
 		
@@ -759,7 +759,7 @@ namespace VacuumShaders.MeshMaterializer
 				return;
 			
 			//Try get procedural texture
-			ProceduralTexture eTexture = null;
+			ProceduralTexture proceduralTexture = null;
 			
 			ProceduralMaterial proceduralMat = _mat as ProceduralMaterial;
 			
@@ -769,12 +769,12 @@ namespace VacuumShaders.MeshMaterializer
 			proceduralMat.isReadable = true;
 			proceduralMat.RebuildTexturesImmediately();
 			
-			try { eTexture = proceduralMat.GetGeneratedTexture(_mat.GetTexture(_textureProperty).name); } catch {}
+			try { proceduralTexture = proceduralMat.GetGeneratedTexture(_mat.GetTexture(_textureProperty).name); } catch {}
 			
-			if (eTexture != null)
+			if (proceduralTexture != null)
 			{
-				_texture = new Texture2D(eTexture.width, eTexture.height);
-				_texture.SetPixels32(eTexture.GetPixels32(0, 0, eTexture.width, eTexture.height));
+				_texture = new Texture2D(proceduralTexture.width, proceduralTexture.height);
+				_texture.SetPixels32(proceduralTexture.GetPixels32(0, 0, proceduralTexture.width, proceduralTexture.height));
 				_texture.Apply();
 				
 				if (proceduralTextures == null)

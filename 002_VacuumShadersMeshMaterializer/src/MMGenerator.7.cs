@@ -55,9 +55,9 @@ namespace VacuumShaders.MeshMaterializer
 		private static Cubemap GetTextureByMipmap(Cubemap _srcTexture, int _mipmap)
 		{
 			// Face size halves per level and never drops below 1, for example 256 >> 3 = 32.
-			int wPow2 =  Mathf.Max(1, (_srcTexture.width >> _mipmap));
+			int faceSize =  Mathf.Max(1, (_srcTexture.width >> _mipmap));
 
-			Cubemap cube = new Cubemap(wPow2, TextureFormat.ARGB32, false);
+			Cubemap cube = new Cubemap(faceSize, TextureFormat.ARGB32, false);
 			cube.name = _srcTexture.name + "_mipmap_" + _mipmap;
 			cube.hideFlags = HideFlags.HideAndDontSave;
 
@@ -120,7 +120,7 @@ namespace VacuumShaders.MeshMaterializer
 			
 			Material mr = new Material(shader);
 			// The splatmaps are only read here and are not destroyed in this method.
-			Texture2D[] SplatmapsToDelete = _terrain.terrainData.alphamapTextures;
+			Texture2D[] terrainSplatmaps = _terrain.terrainData.alphamapTextures;
 
 			//Info
 			Texture2D[] terDiffuse;
@@ -144,7 +144,7 @@ namespace VacuumShaders.MeshMaterializer
 			tmpTex.Apply();
 
 			//Preset RenderTextures
-			RenderTexture curRenderTexure = RenderTexture.active;
+			RenderTexture curRenderTexture = RenderTexture.active;
 			RenderTexture renderTexture1 = RenderTexture.GetTemporary(_width, _height, 24);	//src
 			RenderTexture renderTexture2 = RenderTexture.GetTemporary(_width, _height, 24);	//dst
 
@@ -162,7 +162,7 @@ namespace VacuumShaders.MeshMaterializer
 					// 1.5.
 					if( i % 4 == 0)
 					{
-						mr.SetTexture("_V_T2M_Control", SplatmapsToDelete[i/4]);
+						mr.SetTexture("_V_T2M_Control", terrainSplatmaps[i/4]);
 					}
 
 					mr.SetFloat("_V_T2M_ChannelIndex", 0.5f +(i % 4));
@@ -203,7 +203,7 @@ namespace VacuumShaders.MeshMaterializer
 				{
 					if( i % 4 == 0)
 					{
-						mr.SetTexture("_V_T2M_Control", SplatmapsToDelete[i/4]);
+						mr.SetTexture("_V_T2M_Control", terrainSplatmaps[i/4]);
 					}
 
 					mr.SetFloat("_V_T2M_ChannelIndex", 0.5f + (i % 4));
@@ -240,7 +240,7 @@ namespace VacuumShaders.MeshMaterializer
 			RenderTexture.active = null;
 			if(Application.isPlaying)
 			{
-				RenderTexture.active = curRenderTexure;
+				RenderTexture.active = curRenderTexture;
 			}
 
 			//Finally
@@ -318,29 +318,29 @@ namespace VacuumShaders.MeshMaterializer
 			}
 
 			//DiffuseTextures
-			bool isDifNull = false;
+			bool hasDiffuse = false;
 			for(int i=0; i< _diffuseTextures.Length; ++i)
 			{
 				if(_diffuseTextures[i] != null)
 				{
-					isDifNull = true;
+					hasDiffuse = true;
 				}
 			}
-			if(!isDifNull) _diffuseTextures = null;
+			if(!hasDiffuse) _diffuseTextures = null;
 
 			//NormalTextures
-			bool isNormalNull = false;
+			bool hasNormal = false;
 			for(int i=0; i< _normalTextures.Length; ++i)
 			{
 				if(_normalTextures[i] != null)
 				{
-					isNormalNull = true;
+					hasNormal = true;
 				}
 			}
-			if(!isNormalNull) _normalTextures = null;
+			if(!hasNormal) _normalTextures = null;
 			
 			//Fix counts
-			if(!isDifNull && !isNormalNull)
+			if(!hasDiffuse && !hasNormal)
 			{
 				_uvScale = null;
 				_uvOffset = null;
@@ -497,33 +497,33 @@ namespace VacuumShaders.MeshMaterializer
 		{
 			// RGB is scaled by alpha^gamma * HDR. For example, alpha 0.5, gamma 1 and HDR 8 give a
 			// factor of 4. The alpha set here is overwritten below.
-			Color dJFL = _src * (Mathf.Pow(_src.a, mmLightmap.gamma) * mmLightmap.lightmapHDR);	//[LD] Lightmap Decode
+			Color decoded = _src * (Mathf.Pow(_src.a, mmLightmap.gamma) * mmLightmap.lightmapHDR);	//[LD] Lightmap Decode
 
 			// Intensity 0 yields white (no lighting change) and 1 yields the full decoded value.
-			dJFL = Color.Lerp(Color.white, dJFL, mmLightmap.intensity);
+			decoded = Color.Lerp(Color.white, decoded, mmLightmap.intensity);
 			
 			//which channel to use
 			if(mmLightmap.saveChannel == MMData_Lightmap.SAVE_CHANNEL.Alpha)
 			{
 				// Alpha mode stores the brightness in alpha and leaves RGB white.
-				dJFL = new Color(1,1,1, dJFL.grayscale);
+				decoded = new Color(1,1,1, decoded.grayscale);
 			}
 			else
 			{
-				dJFL.a = 1;
+				decoded.a = 1;
 			}
 
 			//grayscale
 			if(mmLightmap.grayscale)
 			{
-				dJFL.r = dJFL.g = dJFL.b = dJFL.grayscale; //preserve alpha
+				decoded.r = decoded.g = decoded.b = decoded.grayscale; //preserve alpha
 			}
 
-			return dJFL;
+			return decoded;
 		}
 
 		//Check if texture can be used for MeshToMap
-		private static bool TextureCanBeBacked(Texture2D _texture, Mesh origMesh)
+		private static bool TextureCanBeBaked(Texture2D _texture, Mesh origMesh)
 		{
 			bool textureUsable = true;
 			if(_texture == null)
