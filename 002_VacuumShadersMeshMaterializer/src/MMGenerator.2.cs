@@ -305,7 +305,7 @@ namespace VacuumShaders.MeshMaterializer
                     }
 
 
-                    float mipMap = 0;
+                    int mipMap = 0;
                     for (int i = 0; i < tempMainTextures.Count; i++)
                     {
                         if (tempMainTextures[i] == null) { continue; }
@@ -321,7 +321,7 @@ namespace VacuumShaders.MeshMaterializer
                             else
                             {
                                 mipMap = (int)Mathf.Lerp(1, tempMainTextures[i].mipmapCount - 1, mmMeshMainTexture.texture_1_mipmapBias);
-                                tempMainTextures[i] = GetTextureByMipmap(tempMainTextures[i], (int)mipMap);
+                                tempMainTextures[i] = GetTextureByMipmap(tempMainTextures[i], mipMap);
                             }
                         }
 
@@ -511,7 +511,7 @@ namespace VacuumShaders.MeshMaterializer
                     }
 
 
-                    float mipMap = 0;
+                    int mipMap = 0;
                     for (int i = 0; i < tempSecondTextures.Count; i++)
                     {
                         if (tempSecondTextures[i] == null) { continue; }
@@ -527,7 +527,7 @@ namespace VacuumShaders.MeshMaterializer
                             else
                             {
                                 mipMap = (int)Mathf.Lerp(1, tempSecondTextures[i].mipmapCount - 1, mmMeshMainTexture.texture_2_mipmapBias);
-                                tempSecondTextures[i] = GetTextureByMipmap(tempSecondTextures[i], (int)mipMap);
+                                tempSecondTextures[i] = GetTextureByMipmap(tempSecondTextures[i], mipMap);
                             }
                         }
 
@@ -641,7 +641,7 @@ namespace VacuumShaders.MeshMaterializer
                         else if (IsTextureReadable(mmIndirectLighting.cubeMap) == true)
                         {
                             //Cubemap not readable
-                            try { Color[] sp = mmIndirectLighting.cubeMap.GetPixels(CubemapFace.NegativeX); }
+                            try { mmIndirectLighting.cubeMap.GetPixels(CubemapFace.NegativeX); }
                             catch
                             {
                                 buildInfo.Add(CONVERTION_INFO.Cubemap_Is_Not_Readable);
@@ -655,8 +655,8 @@ namespace VacuumShaders.MeshMaterializer
                             //Cubemap mipmaps
                             if (mmIndirectLighting.useMipMps == true)
                             {
-                                float mipLevel = (int)Mathf.Lerp(1, mmIndirectLighting.cubeMap.mipmapCount - 1, mmIndirectLighting.mipmapBias);
-                                indirectLightingMipmapCube = GetTextureByMipmap(mmIndirectLighting.cubeMap, (int)mipLevel);
+                                int mipLevel = (int)Mathf.Lerp(1, mmIndirectLighting.cubeMap.mipmapCount - 1, mmIndirectLighting.mipmapBias);
+                                indirectLightingMipmapCube = GetTextureByMipmap(mmIndirectLighting.cubeMap, mipLevel);
 
                                 mmIndirectLighting.cubeMap = indirectLightingMipmapCube;
                             }
@@ -836,8 +836,8 @@ namespace VacuumShaders.MeshMaterializer
                         }
                         else
                         {
-                            float mipLevel = (int)Mathf.Lerp(1, lightMapTexture.mipmapCount - 1, mmLightmap.mipmapBias);
-                            lightMapTexture = GetTextureByMipmap(lightMapTexture, (int)mipLevel);
+                            int mipLevel = (int)Mathf.Lerp(1, lightMapTexture.mipmapCount - 1, mmLightmap.mipmapBias);
+                            lightMapTexture = GetTextureByMipmap(lightMapTexture, mipLevel);
 
                             lightMapTexture.wrapMode = TextureWrapMode.Clamp;
                         }
@@ -1028,7 +1028,7 @@ namespace VacuumShaders.MeshMaterializer
                 }
 
 
-                float mipMap = 0;
+                int mipMap = 0;
                 for (int i = 0; i < tempDisplaceTextures.Count; i++)
                 {
                     if (tempDisplaceTextures[i] == null) { continue; }
@@ -1044,7 +1044,7 @@ namespace VacuumShaders.MeshMaterializer
                         else
                         {
                             mipMap = (int)Mathf.Lerp(1, tempDisplaceTextures[i].mipmapCount - 1, mmMeshDisplace.mipmapBias);
-                            tempDisplaceTextures[i] = GetTextureByMipmap(tempDisplaceTextures[i], (int)mipMap);
+                            tempDisplaceTextures[i] = GetTextureByMipmap(tempDisplaceTextures[i], mipMap);
                         }
                     }
 

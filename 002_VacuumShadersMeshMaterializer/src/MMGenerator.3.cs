@@ -30,7 +30,6 @@ namespace VacuumShaders.MeshMaterializer
             if (mmSurfaceInfo.surfaceType == MMData_SurfaceInfo.SURFACE_TYPE.Flat)
             {
                 int expectedVertexCount = mmTerrainToMesh.GetVertexCountPerChunk(mmSurfaceInfo.surfaceType);
-                int trianglesPerChunk = mmTerrainToMesh.GetTriangleCountPerChunk();
 
                 if (expectedVertexCount > maxVertexCount)
                 {
@@ -104,7 +103,7 @@ namespace VacuumShaders.MeshMaterializer
                 }
 
                 //Get pixels for the mipmaps
-                int biasDest = 0;
+                int mipLevel = 0;
                 for (int i = 0; i < splatmaps.Length; i++)
                 {
                     if (mmTerrainTexture.useMipmap)
@@ -117,10 +116,9 @@ namespace VacuumShaders.MeshMaterializer
                         }
                         else
                         {
-                            float md = Mathf.Lerp(1, (float)splatmaps[i].mipmapCount - 1, mmTerrainTexture.mipmapBias);
-                            biasDest = (int)md;
+                            mipLevel = (int)Mathf.Lerp(1, splatmaps[i].mipmapCount - 1, mmTerrainTexture.mipmapBias);
 
-                            splatmaps[i] = GetTextureByMipmap(splatmaps[i], biasDest);
+                            splatmaps[i] = GetTextureByMipmap(splatmaps[i], mipLevel);
                         }
                     }
 
@@ -188,7 +186,7 @@ namespace VacuumShaders.MeshMaterializer
                     {
                         try
                         {
-                            Color[] a = mmIndirectLighting.cubeMap.GetPixels(CubemapFace.NegativeX);
+                            mmIndirectLighting.cubeMap.GetPixels(CubemapFace.NegativeX);
                         }
                         catch
                         {
@@ -251,7 +249,7 @@ namespace VacuumShaders.MeshMaterializer
                 {
                     try
                     {
-                        Color a = mmAmbientOcclusion.dirtTexture.GetPixelBilinear(0, 0);
+                        mmAmbientOcclusion.dirtTexture.GetPixelBilinear(0, 0);
                     }
                     catch
                     {
@@ -317,7 +315,7 @@ namespace VacuumShaders.MeshMaterializer
                     {
                         try
                         {
-                            Color a = ld.lightmapFar.GetPixel(0, 0);
+                            ld.lightmapFar.GetPixel(0, 0);
                         }
                         catch
                         {
@@ -352,10 +350,9 @@ namespace VacuumShaders.MeshMaterializer
                         }
                         else
                         {
-                            float md = Mathf.Lerp(1, (float)lightMapTexture.mipmapCount - 1, mmLightmap.mipmapBias);
-                            int biasDest = (int)md;
+                            int mipLevel = (int)Mathf.Lerp(1, lightMapTexture.mipmapCount - 1, mmLightmap.mipmapBias);
 
-                            lightMapTexture = GetTextureByMipmap(lightMapTexture, biasDest);
+                            lightMapTexture = GetTextureByMipmap(lightMapTexture, mipLevel);
                             lightMapTexture.wrapMode = TextureWrapMode.Clamp;
                         }
                     }

@@ -53,21 +53,21 @@ namespace VacuumShaders.MeshMaterializer
 			colors_F = new List<Color>();
 			boneWeights_F = new List<BoneWeight>();
 
-			bool flag_1 = true, flag_2 = true, flag_3 = true, flag_4 = true;
-			bool flag_normals = true;
-			bool flag_tangents = true;
-			bool flag_colors = true;
-			bool flag_boneWeights = true;
+			bool hasUV1 = true, hasUV2 = true, hasUV3 = true, hasUV4 = true;
+			bool hasNormals = true;
+			bool hasTangents = true;
+			bool hasColors = true;
+			bool hasBoneWeights = true;
 
-			if (_mesh.uv == null || _mesh.uv.Length != _mesh.vertexCount) flag_1 = false;
-			if (_mesh.uv2 == null || _mesh.uv2.Length != _mesh.vertexCount) flag_2 = false;
-			if (_mesh.uv3 == null || _mesh.uv3.Length != _mesh.vertexCount) flag_3 = false;
-			if (_mesh.uv4 == null || _mesh.uv4.Length != _mesh.vertexCount) flag_4 = false;
+			if (_mesh.uv == null || _mesh.uv.Length != _mesh.vertexCount) hasUV1 = false;
+			if (_mesh.uv2 == null || _mesh.uv2.Length != _mesh.vertexCount) hasUV2 = false;
+			if (_mesh.uv3 == null || _mesh.uv3.Length != _mesh.vertexCount) hasUV3 = false;
+			if (_mesh.uv4 == null || _mesh.uv4.Length != _mesh.vertexCount) hasUV4 = false;
 
-			if (_mesh.normals == null || _mesh.normals.Length != _mesh.vertexCount) flag_normals = false;
-			if (_mesh.tangents == null || _mesh.tangents.Length != _mesh.vertexCount) flag_tangents = false;
-			if (_mesh.colors == null || _mesh.colors.Length != _mesh.vertexCount) flag_colors = false;
-			if (_mesh.boneWeights == null || _mesh.boneWeights.Length != _mesh.vertexCount) flag_boneWeights = false;
+			if (_mesh.normals == null || _mesh.normals.Length != _mesh.vertexCount) hasNormals = false;
+			if (_mesh.tangents == null || _mesh.tangents.Length != _mesh.vertexCount) hasTangents = false;
+			if (_mesh.colors == null || _mesh.colors.Length != _mesh.vertexCount) hasColors = false;
+			if (_mesh.boneWeights == null || _mesh.boneWeights.Length != _mesh.vertexCount) hasBoneWeights = false;
 
 			int counter = 0;
 
@@ -94,32 +94,32 @@ namespace VacuumShaders.MeshMaterializer
 					vertices_F.Add(vertices[T_2]);
 
 
-					if (flag_1)
+					if (hasUV1)
 					{
 						uv1_F.Add(uv1[T_0]);
 						uv1_F.Add(uv1[T_1]);
 						uv1_F.Add(uv1[T_2]);
 					}
-					if (flag_2)
+					if (hasUV2)
 					{
 						uv2_F.Add(uv2[T_0]);
 						uv2_F.Add(uv2[T_1]);
 						uv2_F.Add(uv2[T_2]);
 					}
-					if (flag_3)
+					if (hasUV3)
 					{
 						uv3_F.Add(uv3[T_0]);
 						uv3_F.Add(uv3[T_1]);
 						uv3_F.Add(uv3[T_2]);
 					}
-					if (flag_4)
+					if (hasUV4)
 					{
 						uv4_F.Add(uv4[T_0]);
 						uv4_F.Add(uv4[T_1]);
 						uv4_F.Add(uv4[T_2]);
 					}
 
-					if (flag_normals)
+					if (hasNormals)
 					{
 						Vector3 _normal = (normals[T_0] + normals[T_1] + normals[T_2]) / 3;
 
@@ -129,19 +129,19 @@ namespace VacuumShaders.MeshMaterializer
 						normals_F.Add(_normal);
 						normals_F.Add(_normal);
 					}
-					if (flag_tangents)
+					if (hasTangents)
 					{
 						tangents_F.Add(tangents[T_0]);
 						tangents_F.Add(tangents[T_1]);
 						tangents_F.Add(tangents[T_2]);
 					}
-					if (flag_colors)
+					if (hasColors)
 					{
 						colors_F.Add(colors[T_0]);
 						colors_F.Add(colors[T_1]);
 						colors_F.Add(colors[T_2]);
 					}
-					if (flag_boneWeights)
+					if (hasBoneWeights)
 					{
 						boneWeights_F.Add(boneWeights[T_0]);
 						boneWeights_F.Add(boneWeights[T_1]);
@@ -160,29 +160,29 @@ namespace VacuumShaders.MeshMaterializer
 			for (int i = 0; i < triangles_F.Count; i++)
 				mesh_processed.SetTriangles(triangles_F[i].ToArray(), i);
 
-			if (flag_1)
+			if (hasUV1)
 				mesh_processed.SetUVs(0, new List<Vector4>(uv1_F));
 
-			if (flag_2)
+			if (hasUV2)
 				mesh_processed.SetUVs(1, new List<Vector4>(uv2_F));
 
-			if (flag_3)
+			if (hasUV3)
 				mesh_processed.SetUVs(2, new List<Vector4>(uv3_F));
 
-			if (flag_4)
+			if (hasUV4)
 				mesh_processed.SetUVs(3, new List<Vector4>(uv4_F));
 
 
-			if (flag_normals)
+			if (hasNormals)
 				mesh_processed.normals = normals_F.ToArray();
 
-			if (flag_tangents)
+			if (hasTangents)
 				mesh_processed.tangents = tangents_F.ToArray();
 
-			if (flag_colors)
+			if (hasColors)
 				mesh_processed.colors = colors_F.ToArray();
 
-			if (flag_boneWeights)
+			if (hasBoneWeights)
 			{
 				mesh_processed.boneWeights = boneWeights_F.ToArray();
 
@@ -196,15 +196,15 @@ namespace VacuumShaders.MeshMaterializer
 
 		private static void RemoveSubMeshes(ref Mesh _mesh)
 		{
-			List<int> textIndices = new List<int>();
+			List<int> triangleIndices = new List<int>();
 
 
 			for (int i = 0; i < _mesh.subMeshCount; i++)
-				textIndices.AddRange(_mesh.GetTriangles(i));
+				triangleIndices.AddRange(_mesh.GetTriangles(i));
 
 
 			_mesh.subMeshCount = 1;
-			_mesh.triangles = textIndices.ToArray();
+			_mesh.triangles = triangleIndices.ToArray();
 		}
 
 
@@ -225,15 +225,15 @@ namespace VacuumShaders.MeshMaterializer
 
 
 
-			for (int _hQuadStart = 0; _hQuadStart < mmTerrainToMesh.chunkCountHorizontal; _hQuadStart++)
+			for (int chunkX = 0; chunkX < mmTerrainToMesh.chunkCountHorizontal; chunkX++)
 			{
-				for (int _vQuadStart = 0; _vQuadStart < mmTerrainToMesh.chunkCountVertical; _vQuadStart++)
+				for (int chunkY = 0; chunkY < mmTerrainToMesh.chunkCountVertical; chunkY++)
 				{
-					float _hQuadSize = terrain.terrainData.size.x / mmTerrainToMesh.chunkCountHorizontal;
-					float _hQuadStartPoz = _hQuadStart * _hQuadSize;
+					float chunkSizeX = terrain.terrainData.size.x / mmTerrainToMesh.chunkCountHorizontal;
+					float chunkPosX = chunkX * chunkSizeX;
 
-					float _vQuadSize = terrain.terrainData.size.z / mmTerrainToMesh.chunkCountVertical;
-					float _vQuadStartPoz = _vQuadStart * _vQuadSize;
+					float chunkSizeY = terrain.terrainData.size.z / mmTerrainToMesh.chunkCountVertical;
+					float chunkPosY = chunkY * chunkSizeY;
 
 
 
@@ -245,8 +245,8 @@ namespace VacuumShaders.MeshMaterializer
 
 
 
-					float _hShift = _hQuadSize / tQuadCountH;
-					float _vShift = _vQuadSize / tQuadCountV;
+					float _hShift = chunkSizeX / tQuadCountH;
+					float _vShift = chunkSizeY / tQuadCountV;
 
 					int tVertexCountV = tQuadCountV + 1 + 2;
 					int tVertexCountH = tQuadCountH + 1 + 2;
@@ -262,21 +262,21 @@ namespace VacuumShaders.MeshMaterializer
 					{
 						for (int _h = 0; _h < tVertexCountH; _h++)
 						{
-							Vector3 _skewnessPoz = new Vector3(
-								_hQuadStartPoz + _h * _hShift - _hShift,
+							Vector3 vertexPos = new Vector3(
+								chunkPosX + _h * _hShift - _hShift,
 								0,
-								_vQuadStartPoz + _v * _vShift - _vShift);
+								chunkPosY + _v * _vShift - _vShift);
 
 
-							_skewnessPoz.y = terrain.SampleHeight(_skewnessPoz);
+							vertexPos.y = terrain.SampleHeight(vertexPos);
 
 							vertexCounter++;
 
-							tVertices.Add(_skewnessPoz);
+							tVertices.Add(vertexPos);
 
 							tUVs[vertexCounter] = new Vector2(
-								Mathf.Clamp01(_skewnessPoz.x / tData.size.x),
-								Mathf.Clamp01(_skewnessPoz.z / tData.size.z));
+								Mathf.Clamp01(vertexPos.x / tData.size.x),
+								Mathf.Clamp01(vertexPos.z / tData.size.z));
 						}
 					}
 
@@ -285,24 +285,24 @@ namespace VacuumShaders.MeshMaterializer
 
 
 					//triangles
-					int counter_Relative = 0;
-					int counter_Relative2 = 0;
+					int rowStart = 0;
+					int nextRowStart = 0;
 					vertexCounter = -1;
 
 					for (int i = 0; i < tQuadCountV + 2; i++)
 					{
-						counter_Relative = i * tVertexCountH;
-						counter_Relative2 += tVertexCountH;
+						rowStart = i * tVertexCountH;
+						nextRowStart += tVertexCountH;
 
 						for (int j = 0; j < tQuadCountH + 2; j++)
 						{
-							tTriangles.Add(counter_Relative + j);
-							tTriangles.Add(counter_Relative2 + j);
-							tTriangles.Add(counter_Relative2 + j + 1);
+							tTriangles.Add(rowStart + j);
+							tTriangles.Add(nextRowStart + j);
+							tTriangles.Add(nextRowStart + j + 1);
 
-							tTriangles.Add(counter_Relative + j + 1);
-							tTriangles.Add(counter_Relative + j);
-							tTriangles.Add(counter_Relative2 + j + 1);
+							tTriangles.Add(rowStart + j + 1);
+							tTriangles.Add(rowStart + j);
+							tTriangles.Add(nextRowStart + j + 1);
 
 							vertexCounter += 6;
 						}
@@ -312,7 +312,7 @@ namespace VacuumShaders.MeshMaterializer
 
 
 					terrainMeshes[++counter] = new Mesh();
-					terrainMeshes[counter].name = CorrectName(terrain.gameObject.name) + string.Format("_x{0}_y{1}", _hQuadStart, _vQuadStart);
+					terrainMeshes[counter].name = CorrectName(terrain.gameObject.name) + string.Format("_x{0}_y{1}", chunkX, chunkY);
 
 					terrainMeshes[counter].vertices = tVertices.ToArray();
 					terrainMeshes[counter].triangles = tTriangles.ToArray();
